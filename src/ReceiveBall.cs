@@ -1,0 +1,305 @@
+using UnityEngine;
+public class ReceiveBall : AbstractClickBall, PlayerStates.CandidateClickState
+{
+	public static readonly string ANI_RECEIVEBALL = "jieqiu";
+
+	private static AbstractClickBall.ClickData maleData;
+
+	private static AbstractClickBall.ClickData femaleData;
+
+	private AbstractClickBall.ClickData receiveData;
+
+	private bool propertyVSFailed;
+
+	private float beforeNet = 1.2f;
+
+	public ReceiveBall(PlayerStates m) : base(m)
+	{
+		int gender = m.getPlayer().getGender();
+		this.receiveData = AbstractClickBall.getClickData(ReceiveBall.maleData, ReceiveBall.femaleData, gender);
+		string aniName = ReceiveBall.ANI_RECEIVEBALL;
+		float clipDura = this.receiveData.aniDura;
+		float clickPreTime = this.receiveData.clickPreTime;
+		Vector3 relPos = this.receiveData.clickPos;
+		int unifyClickState = PlayerClickBall.RECEIVE;
+		// Per-gender value passed as the last argument to base.init; females use 1.3 instead of
+		// 1.2.
+		float z = 1.2f;
+		if (gender == Player.FEMALE)
+		{
+			z = 1.3f;
+		}
+		base.init(aniName, clipDura, clickPreTime, relPos, unifyClickState, z);
+	}
+
+	static ReceiveBall()
+	{
+		ReceiveBall.femaleData = new AbstractClickBall.ClickData();
+		ReceiveBall.femaleData.clickPos = new Vector3(-0.005489f, 0.835015f, 0.4389f);
+		ReceiveBall.femaleData.frameNum = 21;
+		ReceiveBall.femaleData.clickFid = 12;
+		ReceiveBall.femaleData.sampleRate = 24;
+		ReceiveBall.maleData = new AbstractClickBall.ClickData();
+		ReceiveBall.maleData.clickPos = new Vector3(0f, 0.9599638f, 0.4546f);
+		ReceiveBall.maleData.frameNum = 22;
+		ReceiveBall.maleData.clickFid = 8;
+		ReceiveBall.maleData.sampleRate = 24;
+	}
+
+	public override void enterState()
+	{
+		base.enterState();
+	}
+
+	protected override float runTo()
+	{
+		// Run speed for the next run is fixed at 0.3 before the base run begins, so this call must
+		// come first.
+		base.fixRunSpeedInNextRun(0.3f);
+		return base.runTo();
+	}
+
+	protected override bool allowRunDelay()
+	{
+		return true;
+	}
+
+	protected override Quaternion getPersonRotationAtClick(Vector3 clickPos)
+	{
+		int whichPartCourt = base.getPlayer().getWhichPartGround();
+		return Team.getFaceTo(whichPartCourt);
+	}
+
+	protected override bool checkClickBegin(PlayerClickBall e)
+	{
+		// Reset on each attempt so a failure roll from an earlier touch does not carry over.
+		this.propertyVSFailed = false;
+		if (base.getPlayer().isControlledRole() && base.isAutoSetDragHint() && PlayingData.getTeachState(3) == 0)
+		{
+			base.getPlayer().team.getMatch().stage.gameUI.tipToChoose.show(3);
+		}
+		return base.checkClickBegin(e);
+	}
+
+	protected override Vector3 checkClickEnd(PlayerClickBall e, DragDetector.DragLog userOp)
+	{
+		base.checkClickEnd(e, userOp);
+		Player player = base.getPlayer();
+		// Decided once, before drag handling, so the random roll for the other team happens only
+		// once per touch.
+		bool flag = this.shouldSendToPartner();
+		if (userOp != null)
+		{
+			this.propertyVSFailed = false;
+			if (PlayingData.getTeachState(3) == 0)
+			{
+				PlayingData.saveTeachState(3);
+				PlayingData.saveTeachState(1);
+			}
+		}
+		else
+		{
+			// Without a drag the touch fails with probability 1 - getDefenseOkPro(0.7, true).
+			this.propertyVSFailed = !MathU.randProbability(base.getDefenseOkPro(0.7f, true));
+		}
+		if (flag)
+		{
+			Player player2 = player;
+			Player player3 = player2.team.getPlayer(Player.PlayerRole.AssistPlayer);
+			Vector3 vector = player3.transform.position - player2.transform.position;
+			// Aim at three quarters of the way to the partner, then jitter x by up to 0.5.
+			vector *= 0.75f;
+			vector.x += MathU.randF(-0.5f, 0.5f);
+			// Pull z toward the net by a random 0..1, capped at the partner's distance from the
+			// net minus 0.1 so the ball stays on this side.
+			vector.z += Mathf.Min(Mathf.Abs(player3.transform.position.z) - 0.1f, MathU.randF(0f, 1f)) * -Mathf.Sign(vector.z);
+			Vector3 flyVel = VolleyBall.getFlyVel(3.7f, vector.x, vector.z);
+			if (userOp != null && userOp.hasDragDir())
+			{
+				flyVel = MathU.fixVelAlongDrag(flyVel, userOp.getDragDir(), 60f, player.getDragScale());
+			}
+			e.setForPartner(true);
+			if (player.isControlledRole() && !AbstractClickBall.AUTOPLAY)
+			{
+				if (userOp != null)
+				{
+					// A best-rated drag (2) with the partner within beforeNet of the net gives a
+					// higher 5.2 pass, marks a bonus, and skips WaitPassBall.
+					if (base.resultDragHint(userOp.dragStartTime) == 2 && player3.transform.position.z <= this.beforeNet)
+					{
+						flyVel = VolleyBall.getFlyVel(5.2f, vector.x, vector.z);
+						e.setIsBonus(true);
+						base.setWaitEndGoto(PlayerStates.WaitReturn);
+					}
+					else
+					{
+						base.setWaitEndGoto(PlayerStates.WaitPassBall);
+					}
+					PlayingData.setAchievementCount(6);
+				}
+				else
+				{
+					base.setWaitEndGoto(PlayerStates.WaitPassBall);
+					// A controlled player with no drag does not redirect the ball; its current
+					// velocity is returned unchanged.
+					return player.getMatch().volleyBall.GetComponent<Rigidbody>().velocity;
+				}
+			}
+			else
+			{
+				base.setWaitEndGoto(PlayerStates.WaitPassBall);
+			}
+			if (Audio.instance)
+			{
+				if (player.isRedTeam())
+				{
+					Audio.instance.playSound(Audio.STATE_AUDIO_NAME.DIG_BALL_OUR);
+				}
+				else
+				{
+					Audio.instance.playSound(Audio.STATE_AUDIO_NAME.DIG_BALL_OTHER);
+				}
+			}
+			return flyVel;
+		}
+		Vector3 result = default(Vector3);
+		float num = Mathf.Abs(player.transform.position.z);
+		// Within 3 of the net the ball goes straight over: target z is the mirror of the ball's z,
+		// pushed 0.7 to 1 further along.
+		if (num <= 3f)
+		{
+			float num2 = player.getMatch().volleyBall.transform.position.z;
+			float num3 = -num2 * 2f;
+			num3 += Mathf.Sign(num3) * MathU.randF(0.7f, 1f);
+			// In the first tutorial level before tip 2 is done, the flight uses 2 instead of 0 as
+			// the third argument.
+			if (PlayingData.getTeachState(2) == 0 && PlayingData.levelNumber == 0)
+			{
+				result = VolleyBall.getFlyVelOverNet(num2, 3f, 2f, num3);
+			}
+			else
+			{
+				result = VolleyBall.getFlyVelOverNet(num2, 3f, 0f, num3);
+			}
+		}
+		else
+		{
+			// Far from the net, aim x toward the centre side by -0.5..2, and z at 8±1 into the
+			// opposite half.
+			float num4 = MathU.randF(-0.5f, 2f) * -Mathf.Sign(player.transform.position.x);
+			result = VolleyBall.getFlyVel(3f, num4, 8f + MathU.randF(-1f, 1f));
+			result.z *= -player.getWhichPartGround();
+		}
+		if (userOp != null && userOp.hasDragDir())
+		{
+			result = MathU.fixVelAlongDrag(result, userOp.getDragDir(), 35f, player.getDragScale());
+		}
+		e.setForPartner(false);
+		base.setWaitEndGoto(PlayerStates.WaitReturn);
+		if (Audio.instance)
+		{
+			if (player.isRedTeam())
+			{
+				Audio.instance.playSound(Audio.STATE_AUDIO_NAME.DIG_BALL_OUR);
+			}
+			else
+			{
+				Audio.instance.playSound(Audio.STATE_AUDIO_NAME.DIG_BALL_OTHER);
+			}
+			float num5 = MathU.randF(0f, 1f);
+			if (player.getGender() == Player.MALE)
+			{
+				if (num5 > 0.5f)
+				{
+					Audio.instance.playSound(Audio.STATE_AUDIO_NAME.MALE_SPIKE);
+				}
+				else
+				{
+					Audio.instance.playSound(Audio.STATE_AUDIO_NAME.MALE_DIG);
+				}
+			}
+			else if (num5 > 0.5f)
+			{
+				Audio.instance.playSound(Audio.STATE_AUDIO_NAME.FEMALE_SPIKE);
+			}
+			else
+			{
+				Audio.instance.playSound(Audio.STATE_AUDIO_NAME.FEMALE_DIG);
+			}
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Only the first touch of the team can go to the partner. The non-red team also declines half
+	/// the time, and always during the first tutorial level.
+	/// </summary>
+	private bool shouldSendToPartner()
+	{
+		Player player = base.getPlayer();
+		Team team = player.team;
+		int clickCount = team.getClickCount();
+		if (!player.isRedTeam())
+		{
+			if (PlayingData.getTeachState(2) == 0 && PlayingData.levelNumber == 0)
+			{
+				return false;
+			}
+			float num = MathU.randF(0f, 1f);
+			if (num <= 0.5)
+			{
+				return false;
+			}
+		}
+		return clickCount == 0;
+	}
+
+	/// <summary>
+	/// Returns 100 if the ball reaches click height later than the run/turn time plus animation
+	/// lead time, else 0. In the first tutorial level an AI player is forced to 100 or 0 by tip 2
+	/// state.
+	/// </summary>
+	private int checkCanReceive()
+	{
+		Player player = base.getPlayer();
+		PosVelSim posVelSim = player.getPosVelSim();
+		VolleyBall volleyBall = player.getMatch().volleyBall;
+		// Simulates the ball's current flight down to the receive click height to get where and
+		// when it can be played.
+		posVelSim.reset(volleyBall.GetComponent<Rigidbody>().position, volleyBall.GetComponent<Rigidbody>().velocity, 0f);
+		posVelSim.setY(this.receiveData.clickPos.y);
+		Vector3 pos = posVelSim.getPos();
+		float time = posVelSim.getTime();
+		Quaternion personRotationAtClick = this.getPersonRotationAtClick(pos);
+		Vector3 standPosition = base.getStandPosition(pos, personRotationAtClick, this.receiveData.clickPos);
+		float num = this.maxTimeOfRunRotate(standPosition, personRotationAtClick);
+		if (!base.getPlayer().isControlledRole())
+		{
+			if (PlayingData.getTeachState(2) == 0 && PlayingData.levelNumber == 0)
+			{
+				Debug.LogError("wocao");
+				return 100;
+			}
+			if (PlayingData.getTeachState(2) == 1 && PlayingData.levelNumber == 0)
+			{
+				Debug.LogError("jiebudao");
+				return 0;
+			}
+		}
+		if (time <= num + this.getAniPreTime())
+		{
+			return 0;
+		}
+		return 100;
+	}
+
+	protected override bool enableLog()
+	{
+		return true;
+	}
+
+	public int getRecommendWeight()
+	{
+		return this.checkCanReceive();
+	}
+}

@@ -1,0 +1,387 @@
+using System;
+using UnityEngine;
+public class ServeBall : AbstractClickBall
+{
+	/// <summary>
+	/// Animation timing for a serve; frame ids turn into seconds at sampleRate, e.g. male click at
+	/// 37/24 ≈ 1.54 s.
+	/// </summary>
+	public class ServeData
+	{
+		public Vector3 freePos;
+
+		public int freeFid;
+
+		public Vector3 clickPos;
+
+		public int clickFid;
+
+		public int frameNum;
+
+		public int sampleRate = 24;
+
+		public float frameTime
+		{
+			get
+			{
+				return 1f / this.sampleRate;
+			}
+		}
+
+		public float aniDuration
+		{
+			get
+			{
+				return this.frameTime * this.frameNum;
+			}
+		}
+
+		public float timeToClick
+		{
+			get
+			{
+				return this.frameTime * this.clickFid;
+			}
+		}
+
+		public float timeToFree
+		{
+			get
+			{
+				return this.frameTime * this.freeFid;
+			}
+		}
+	}
+
+	public static readonly Vector3 SERVE_POS = new Vector3(0f, 0f, 9f);
+
+	public static readonly string ANI_SERVEBALL = "faqiu";
+
+	private static ServeBall.ServeData maleData;
+
+	private static ServeBall.ServeData femaleData;
+
+	private ServeBall.ServeData serveData;
+
+	private bool shouldAttach;
+
+	static ServeBall()
+	{
+		ServeBall.maleData = new ServeBall.ServeData();
+		ServeBall.maleData.freePos = new Vector3(-0.29f, 1.403f, 8.26f);
+		ServeBall.maleData.freeFid = 12;
+		ServeBall.maleData.clickPos = new Vector3(-0.17f, 2.943f, 8.625f);
+		ServeBall.maleData.clickFid = 37;
+		ServeBall.maleData.frameNum = 52;
+		ServeBall.maleData.sampleRate = 24;
+		ServeBall.femaleData = new ServeBall.ServeData();
+		// Female points are in animation units and are scaled down by 80, e.g. height 137.5 / 80 ≈
+		// 1.72.
+		ServeBall.femaleData.freePos = new Vector3(4.199997f, 137.5f, -28.5f) / 80f;
+		ServeBall.femaleData.freeFid = 13;
+		ServeBall.femaleData.clickPos = new Vector3(-9.5f, 181.2f, 4.200012f) / 80f;
+		ServeBall.femaleData.clickFid = 30;
+		ServeBall.femaleData.frameNum = 44;
+		ServeBall.femaleData.sampleRate = 24;
+	}
+
+	public static ServeBall.ServeData getServeData(int gender)
+	{
+		if (gender == Player.MALE)
+		{
+			return ServeBall.maleData;
+		}
+		return ServeBall.femaleData;
+	}
+
+	protected override Vector3 forCastBallPos()
+	{
+		return Vector3.zero;
+	}
+
+	protected override Quaternion getPersonRotationAtClick(Vector3 clickPos)
+	{
+		int whichPartClickGround = base.getPlayer().getWhichPartGround();
+		return Team.getFaceTo(whichPartClickGround);
+	}
+
+	/// <summary>
+	/// Serve spot is SERVE_POS mirrored for the half with a negative value, with x moved 1 to 3
+	/// toward the side the player already stands on.
+	/// </summary>
+	protected override Vector3 getStandPosition(Vector3 clickPos, Quaternion r, Vector3 relPos)
+	{
+		int whichPartClickGround = base.getPlayer().getWhichPartGround();
+		Vector3 a = ServeBall.SERVE_POS;
+		if (whichPartClickGround < 0)
+		{
+			a *= -1f;
+		}
+		Vector3 vector = base.getPlayer().transform.position;
+		a.x = MathU.randF(1f, 3f) * Mathf.Sign(vector.x);
+		return a;
+	}
+
+	protected override void waitChanceBegin()
+	{
+		base.waitChanceBegin();
+		Player player = base.getPlayer();
+		if (player.isRedTeam())
+		{
+			GameUI gameUI = player.getMatch().stage.gameUI;
+			gameUI.getDragDetector().deleteDrag();
+		}
+	}
+
+	/// <summary>
+	/// Waits until the user drags; the drag is consumed so it is not also read as the serve input,
+	/// and the touch prompt stays up until then.
+	/// </summary>
+	protected override bool waitChanceShouldEnd(float alreadyWaitTime)
+	{
+		Player player = base.getPlayer();
+		GameUI gameUI = player.getMatch().stage.gameUI;
+		DragDetector.DragLog dragLog = null;
+		dragLog = gameUI.getDragDetector().getLatestDragLog();
+		if (dragLog != null)
+		{
+			base.getPlayer().getMatch().touchToStart.hide();
+			gameUI.getDragDetector().deleteDrag();
+			return true;
+		}
+		base.getPlayer().getMatch().touchToStart.show();
+		return false;
+	}
+
+	/// <summary>
+	/// The serve chance never runs out; only waitChanceShouldEnd ends the wait.
+	/// </summary>
+	protected override bool checkChancePassed()
+	{
+		return false;
+	}
+
+	protected override bool checkClickBegin(PlayerClickBall clickE)
+	{
+		this.shouldAttach = true;
+		return base.checkClickBegin(clickE);
+	}
+
+	/// <summary>
+	/// The ball follows the hand until timeToFree has passed since the click check began, then is
+	/// released once; afterwards this returns false.
+	/// </summary>
+	private bool shouldAttachHand()
+	{
+		if (this.shouldAttach)
+		{
+			float num = Time.time - base.getCheckClickStartTS();
+			if (num >= this.serveData.timeToFree)
+			{
+				this.shouldAttach = false;
+				this.ballFreedByHand();
+			}
+		}
+		return this.shouldAttach;
+	}
+
+	private void ballFreedByHand()
+	{
+		Vector3 freeBallVel = this.getFreeBallVel();
+		Match match = base.getPlayer().getMatch();
+		match.volleyBall.freeByHand(freeBallVel);
+		if (PlayingData.getTeachState(0) == 0)
+		{
+			match.stage.gameUI.tipToServe.showIfNeed();
+		}
+	}
+
+	/// <summary>
+	/// Launch velocity so the ball goes from freePos to clickPos in the time between release and
+	/// click. Male: 25 frames ≈ 1.04 s. y adds back half the gravity change; x and z are mirrored
+	/// for the court half.
+	/// </summary>
+	private Vector3 getFreeBallVel()
+	{
+		Vector3 vector = this.serveData.freePos;
+		Vector3 vector2 = this.serveData.clickPos;
+		float num = this.serveData.timeToClick - this.serveData.timeToFree;
+		Vector3 result = (vector2 - vector) / num;
+		float num2 = (vector2.y - vector.y) / num;
+		float num3 = Consts.ACCEL * num;
+		int whichPartClickGround = base.getPlayer().getWhichPartGround();
+		result.y = num2 - 0.5f * num3;
+		result.x *= whichPartClickGround;
+		result.z *= whichPartClickGround;
+		return result;
+	}
+
+	protected override void updateCheckClick()
+	{
+		if (this.shouldAttachHand())
+		{
+			Player player = base.getPlayer();
+			VolleyBall volleyBall = player.getMatch().volleyBall;
+			volleyBall.riseByHand(player);
+		}
+		base.updateCheckClick();
+	}
+
+	protected override bool isClickShouldHappen(DragDetector.DragLog userOp, float phaseTimePast)
+	{
+		// No click is allowed while the ball is still in the hand.
+		return !this.shouldAttachHand() && base.isClickShouldHappen(userOp, phaseTimePast);
+	}
+
+	protected override Vector3 checkClickEnd(PlayerClickBall e, DragDetector.DragLog userOp)
+	{
+		base.checkClickEnd(e, userOp);
+		Player player = base.getPlayer();
+		float num = 0f;
+		float num2 = 0f;
+		float num3 = 0f;
+		if (player.getGender() == Player.MALE)
+		{
+			num = 1.2f + MathU.randF(-0.1f, 0.1f);
+			// z target is the far side: 11 for males, 13 for females, against the server's half;
+			// the first value is the flight value, varied by ±0.1.
+			num3 = 11f * -player.getWhichPartGround();
+		}
+		else
+		{
+			num = 2.6f + MathU.randF(-0.1f, 0.1f);
+			num3 = 13f * -player.getWhichPartGround();
+		}
+		if (userOp != null && userOp.hasDragDir())
+		{
+			Vector3 flyVel = VolleyBall.getFlyVel(num, num2, num3);
+			// The first tutorial serve aims straight at the blue team's player1 and ignores the
+			// drag direction.
+			if (PlayingData.getTeachState(0) == 0)
+			{
+				PlayingData.saveTeachState(0);
+				float x = player.transform.position.x;
+				Vector3 position = base.getPlayer().getMatch().blueTeam.player1.transform.position;
+				num2 = position.x - x;
+				if (Audio.instance)
+				{
+					Audio.instance.playSound(Audio.STATE_AUDIO_NAME.SPIKE_OTHER);
+					float num4 = MathU.randF(0f, 1f);
+					if (player.getGender() == Player.MALE)
+					{
+						if (num4 > 0.5f)
+						{
+							Audio.instance.playSound(Audio.STATE_AUDIO_NAME.MALE_SPIKE);
+						}
+						else
+						{
+							Audio.instance.playSound(Audio.STATE_AUDIO_NAME.MALE_DIG);
+						}
+					}
+					else if (num4 > 0.5f)
+					{
+						Audio.instance.playSound(Audio.STATE_AUDIO_NAME.FEMALE_SPIKE);
+					}
+					else
+					{
+						Audio.instance.playSound(Audio.STATE_AUDIO_NAME.FEMALE_DIG);
+					}
+				}
+				return VolleyBall.getFlyVel(num, num2, num3);
+			}
+			Vector2 vector = userOp.getDragDir();
+			if (MathU.fEqual(vector.sqrMagnitude, 0f))
+			{
+				// A zero drag becomes a mostly forward direction with a little random sideways
+				// spread.
+				vector.Set(MathU.randF(-0.2f, 0.2f), 1f);
+			}
+			if (base.resultDragHint(userOp.dragStartTime) == 1)
+			{
+				player.setOperateLevel(1);
+			}
+			else if (base.resultDragHint(userOp.dragStartTime) == 2)
+			{
+				player.setOperateLevel(2);
+			}
+			if (Audio.instance)
+			{
+				if (player.isRedTeam())
+				{
+					Audio.instance.playSound(Audio.STATE_AUDIO_NAME.SPIKE_OUR);
+				}
+				else
+				{
+					Audio.instance.playSound(Audio.STATE_AUDIO_NAME.SPIKE_OTHER);
+				}
+				float num5 = MathU.randF(0f, 1f);
+				if (player.getGender() == Player.MALE)
+				{
+					if (num5 > 0.5f)
+					{
+						Audio.instance.playSound(Audio.STATE_AUDIO_NAME.MALE_SPIKE);
+					}
+					else
+					{
+						Audio.instance.playSound(Audio.STATE_AUDIO_NAME.MALE_DIG);
+					}
+				}
+				else if (num5 > 0.5f)
+				{
+					Audio.instance.playSound(Audio.STATE_AUDIO_NAME.FEMALE_SPIKE);
+				}
+				else
+				{
+					Audio.instance.playSound(Audio.STATE_AUDIO_NAME.FEMALE_DIG);
+				}
+			}
+			return MathU.fixVelAlongDrag(flyVel, vector, 22f, player.getDragScale());
+		}
+		// Without a drag, x is random within the player range minus 1 at each side, relative to
+		// the server.
+		float x2 = player.transform.position.x;
+		float num6 = Consts.PLAYER_MIN_X - x2 + 1f;
+		float num7 = Consts.PLAYER_MAX_X - x2 - 1f;
+		num2 += MathU.randF(num6, num7);
+		if (Audio.instance)
+		{
+			Audio.instance.playSound(Audio.STATE_AUDIO_NAME.SPIKE_OTHER);
+			float num8 = MathU.randF(0f, 1f);
+			if (player.getGender() == Player.MALE)
+			{
+				if (num8 > 0.5f)
+				{
+					Audio.instance.playSound(Audio.STATE_AUDIO_NAME.MALE_SPIKE);
+				}
+				else
+				{
+					Audio.instance.playSound(Audio.STATE_AUDIO_NAME.MALE_DIG);
+				}
+			}
+			else if (num8 > 0.5f)
+			{
+				Audio.instance.playSound(Audio.STATE_AUDIO_NAME.FEMALE_SPIKE);
+			}
+			else
+			{
+				Audio.instance.playSound(Audio.STATE_AUDIO_NAME.FEMALE_DIG);
+			}
+		}
+		return VolleyBall.getFlyVel(num, num2, num3);
+	}
+
+	/// <summary>
+	/// The requested target is ignored; the state switches to WaitReturn 0.1 s later through a
+	/// delayed task.
+	/// </summary>
+	protected override void waitEndStateSwitch(int toState)
+	{
+		base.waitEndStateSwitch(PlayerStates.invalidState);
+		Match.addDelayTask(new Action<object>(this.switchToWaitReturn), 0.1f);
+	}
+
+	private void switchToWaitReturn(object param)
+	{
+		base.getPlayerStates().switchState(PlayerStates.WaitReturn);
+	}
+}

@@ -1,0 +1,168 @@
+using UnityEngine;
+public class SetUpBall : AbstractClickBall, PlayerStates.CandidateClickState
+{
+	public static readonly string ANI_SETUPBALL = "tuoqiu";
+
+	public static AbstractClickBall.ClickData maleData;
+
+	public static AbstractClickBall.ClickData femaleData;
+
+	private AbstractClickBall.ClickData setUpData;
+
+	/// <summary>
+	/// The two extra values 1 and 1.5 are passed to the base constructor; their meaning is defined
+	/// there.
+	/// </summary>
+	public SetUpBall(PlayerStates m) : base(m, 1f, 1.5f)
+	{
+		this.setUpData = AbstractClickBall.getClickData(SetUpBall.maleData, SetUpBall.femaleData, m.getPlayer().getGender());
+		string aniName = SetUpBall.ANI_SETUPBALL;
+		float clipDura = this.setUpData.aniDura;
+		float clickPreTime = this.setUpData.clickPreTime;
+		Vector3 relPos = this.setUpData.clickPos;
+		int unifyClickState = PlayerClickBall.SETUP;
+		base.init(aniName, clipDura, clickPreTime, relPos, unifyClickState);
+	}
+
+	static SetUpBall()
+	{
+		SetUpBall.femaleData = new AbstractClickBall.ClickData();
+		SetUpBall.femaleData.clickPos = new Vector3(0f, 2.160555f, 0.117486f);
+		SetUpBall.femaleData.frameNum = 21;
+		SetUpBall.femaleData.clickFid = 12;
+		SetUpBall.femaleData.sampleRate = 24;
+		SetUpBall.maleData = new AbstractClickBall.ClickData();
+		SetUpBall.maleData.clickPos = new Vector3(0f, 2.08312f, 0.1801f);
+		SetUpBall.maleData.frameNum = 23;
+		SetUpBall.maleData.clickFid = 14;
+		SetUpBall.maleData.sampleRate = 24;
+	}
+
+	protected override bool allowRunDelay()
+	{
+		return true;
+	}
+
+	/// <summary>
+	/// The base delay is cut to a third and capped at 0.15 s, e.g. 0.6 becomes 0.15 and 0.3 becomes
+	/// 0.1.
+	/// </summary>
+	protected override float getRunDelayTime(float maxDelayTime)
+	{
+		float num = base.getRunDelayTime(maxDelayTime);
+		num /= 3f;
+		return Mathf.Min(0.15f, num);
+	}
+
+	protected override float runTo()
+	{
+		base.fixRunSpeedInNextRun(0.3f);
+		return base.runTo();
+	}
+
+	protected override Quaternion getPersonRotationAtClick(Vector3 clickPos)
+	{
+		Vector3 position = base.getPlayer().transform.position;
+		// Height is flattened so the player only turns around the vertical axis toward the ball.
+		clickPos.y = position.y;
+		return Quaternion.LookRotation(clickPos - position);
+	}
+
+	protected override Vector3 checkClickEnd(PlayerClickBall e, DragDetector.DragLog userOp)
+	{
+		base.checkClickEnd(e, userOp);
+		Player player = base.getPlayer();
+		Player friendPlayer = player.getFriendPlayer();
+		Vector3 position = friendPlayer.transform.position;
+		Vector3 position2 = player.transform.position;
+		Vector3 result = default(Vector3);
+		// The value starts at 2.6..3.1, adds 1.9 unless the first touch was a dig, adds 2 if the
+		// partner must run over 3, and drops 1.4 if the partner is within 1.5 and it is over 4.
+		float num = 2.6f + MathU.randF(0f, 0.5f);
+		if (player.team.getClickType(1) != PlayerClickBall.DIG)
+		{
+			num += 1.9f;
+		}
+		float num2 = position.x;
+		// Target z is 0.3..0.7 from the net in this player's half; a run over 5 moves it a further
+		// 1 toward the net.
+		float num3 = MathU.randF(0.3f, 0.7f) * player.getWhichPartGround();
+		Vector3 vector = position - new Vector3(num2, 0f, num3);
+		float magnitude = vector.magnitude;
+		if (magnitude > 5f)
+		{
+			num3 -= 1f;
+			Debug.Log("after setup, partner need run : " + magnitude + "  self:" + player.name);
+		}
+		if (magnitude > 3f)
+		{
+			num += 2f;
+		}
+		float magnitude2 = (position - position2).magnitude;
+		if (magnitude2 < 1.5 && num > 4f)
+		{
+			num -= 1.4f;
+		}
+		result.x = num2 - position2.x;
+		result.z = num3 - position2.z;
+		return VolleyBall.getFlyVel(num, result.x, result.z);
+	}
+
+	/// <summary>
+	/// The decision must be stored before the state ends so TeamPrepare can read it from the team
+	/// cache.
+	/// </summary>
+	protected override void waitEndBegin(float waitEndDuration)
+	{
+		base.waitEndBegin(waitEndDuration);
+		this.putTeamPrepareDecision();
+		base.setWaitEndGoto(PlayerStates.TeamPrepare);
+	}
+
+	private void putTeamPrepareDecision()
+	{
+		TeamPrepare.TeamPrepareDecision teamPrepareDecision = new TeamPrepare.TeamPrepareDecision();
+		Player player = base.getPlayer();
+		Player friendPlayer = player.getFriendPlayer();
+		teamPrepareDecision.atWhichRA = player.team.getRACount();
+		teamPrepareDecision.putterName = player.name;
+		teamPrepareDecision.stateWhenPut = PlayerStates.SetUpBall;
+		Vector3 vector = player.forCastBallPos(1.5f);
+		// Whoever the forecast ball falls beside decides left and right: a positive x puts the
+		// partner on the left.
+		if (vector.x > 0f)
+		{
+			teamPrepareDecision.leftPlayerName = friendPlayer.name;
+			teamPrepareDecision.rightPlayerName = player.name;
+		}
+		else
+		{
+			teamPrepareDecision.leftPlayerName = player.name;
+			teamPrepareDecision.rightPlayerName = friendPlayer.name;
+		}
+		player.team.addCacheValue(TeamPrepare.DECISION_KEY, teamPrepareDecision);
+	}
+
+	/// <summary>
+	/// Only the second touch of the team can be a set; returns 100 when the ball arrives after the
+	/// run/turn and animation lead time, else 0.
+	/// </summary>
+	public int getRecommendWeight()
+	{
+		Player player = base.getPlayer();
+		if (player.team.getClickCount() == 1)
+		{
+			float num = 0f;
+			Vector3 clickPos = this.forCastBallPos(out num);
+			Quaternion personRotationAtClick = this.getPersonRotationAtClick(clickPos);
+			Vector3 standPosition = base.getStandPosition(clickPos, personRotationAtClick, this.setUpData.clickPos);
+			float num2 = this.maxTimeOfRunRotate(standPosition, personRotationAtClick);
+			if (num > num2 + this.getAniPreTime())
+			{
+				return 100;
+			}
+			Debug.LogError("bunengtuoqiu");
+		}
+		return 0;
+	}
+}
