@@ -3,6 +3,16 @@ using UnityEngine;
 public class AbstractClickBall:PlayerState
 {
 	public static readonly bool AUTOPLAY = false;
+	// Below this angle in degrees a player turns at once instead of turning while running.
+	public static readonly float IGNORE_ROTATE_THREAD = 10f;
+
+	public AbstractClickBall(PlayerStates m) : base(m)
+	{
+	}
+
+	public AbstractClickBall(PlayerStates m, float rotateBoost, float moveBoost) : base(m, rotateBoost, moveBoost)
+	{
+	}
 	
 	private delegate void StatePhase();
 
@@ -58,6 +68,9 @@ public class AbstractClickBall:PlayerState
 		this.prepareDuration = preDur / aniSpeed;
 		this.clickRel = clickRel;
 		this.clickType = clickType;
+		// A swipe counts for as long as the drag hint runs, which is twice the lead time.
+		setUserOpLimitDelta(2 * prepareDuration);
+		setAutoSetDragHint(getPlayer().isControlledRole());
 		statePhase = null;
 		statePhaseEnum = StatePhaseEnum.Invalid;
 	}

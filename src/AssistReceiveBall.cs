@@ -1,5 +1,9 @@
 public class AssistReceiveBall:PlayerState
 {
+	public AssistReceiveBall(PlayerStates m) : base(m)
+	{
+	}
+
 	public override void enterState ()
 	{
 		base.enterState ();

@@ -3,6 +3,10 @@ using UnityEngine;
 
 public class IdleBreath : PlayerState
 {
+	public IdleBreath(PlayerStates m) : base(m)
+	{
+	}
+
 	public static readonly string ANI_BREATH = "huxi";
 	public static readonly string ANI_STANDBREATH = "zhanlihuxi";
 	

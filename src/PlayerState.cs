@@ -212,6 +212,11 @@ public abstract class PlayerState : UpdatableState
 		return 1.0f - Player.getAttackPro(attacker, me, halfRangeRatio, isClear);
 	}
 	
+	protected float getDefenseOkPro(float halfRangeRatio)
+	{
+		return getDefenseOkPro(halfRangeRatio, false);
+	}
+	
 	protected virtual float runTo(
 		Player player,
 		Vector3 dest,
@@ -222,6 +227,18 @@ public abstract class PlayerState : UpdatableState
 		float rotSpeed = player.getRawRotateSpeed();
 		
 		return runTo(player,moveSpeed, rotSpeed, dest, targetRotate, callBack,true,null);
+	}
+	
+	protected float runTo(
+		Player player,
+		float rawRunSpeed,
+		float rawRotateSpeed,
+		Vector3 dest,
+		Quaternion targetRotate,
+		RunTo.RunEndCallBack callBack,
+		bool playAni)
+	{
+		return runTo(player, rawRunSpeed, rawRotateSpeed, dest, targetRotate, callBack, playAni, null);
 	}
 	
 	protected float runTo(

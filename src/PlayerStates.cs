@@ -119,13 +119,13 @@ public class PlayerStates : StateManager
 	}
 
 	/// <summary>
-	/// Forwards the event to the current state only while the match is in PreMatch; at any other
-	/// time it is dropped.
+	/// Forwards the event to the current state only while the ball is in play; at any other time it
+	/// is dropped.
 	/// </summary>
 	public void preMatchHandleEvent(MatchEvent e)
 	{
 		Match.MatchState matchState = this.getPlayer().getMatch().getMatchState();
-		if (matchState != Match.MatchState.PreMatch)
+		if (matchState != Match.MatchState.PLAYING)
 		{
 			return;
 		}

@@ -43,7 +43,10 @@ public class Referee : MatchBehavior {
         getMatch().preHandler += preMatchHandleEvent;
     }
 
-    public void restartBegin() {}
+    public void restartBegin() {
+        homedPlayer = 0;
+        nextServeTeam = null;
+    }
 
     public void restartEnd() {}
 

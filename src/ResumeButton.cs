@@ -36,6 +36,7 @@ public class ResumeButton : MonoBehaviour {
 		}
 		//延迟一点后回调Stage中的resumeGame函数
 		float delayTime = 0.4f;
+		pauseButton.disableFor(delayTime, true);
 		// Uses real time, because game time is still stopped while paused.
 		Match.addDelayTask( 
 			(System.Object Object)=>{

@@ -65,6 +65,12 @@ public class ServeBall : AbstractClickBall
 
 	private bool shouldAttach;
 
+	public ServeBall(PlayerStates m) : base(m)
+	{
+		this.serveData = ServeBall.getServeData(m.getPlayer().getGender());
+		base.init(ServeBall.ANI_SERVEBALL, this.serveData.aniDuration, this.serveData.timeToClick, this.serveData.clickPos, PlayerClickBall.SERVE);
+	}
+
 	static ServeBall()
 	{
 		ServeBall.maleData = new ServeBall.ServeData();

@@ -35,6 +35,10 @@ public class Stage : MonoBehaviour {
         Debug.Log("@o@GAME PAUSE");
 	}
 
+	public void unPauseGame(){
+		Time.timeScale = 1;
+	}
+
 	public void restartGameTweenBegin(){
 		Debug.Log("restartTimeBegin:"+Time.time + " rTime:"+Time.realtimeSinceStartup);
 		match.restartMatchTweenBegin();

@@ -6,6 +6,10 @@ using UnityEngine;
 /// </summary>
 public class TeamPrepare : PlayerState
 {
+	public TeamPrepare(PlayerStates m) : base(m)
+	{
+	}
+
 	public static readonly string DECISION_KEY = "DECISION_KEY";
 
 	public class TeamPrepareDecision

@@ -6,6 +6,10 @@ using UnityEngine;
 /// </summary>
 public class WaitPassBall : PlayerState {
 
+    public WaitPassBall(PlayerStates m) : base(m)
+    {
+    }
+
     public override void enterState()
     {
         base.enterState();
