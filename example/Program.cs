@@ -52,6 +52,7 @@ public static class Program
 			case "click": click(words[1]); break;
 			case "key": Input.releaseKey(KeyCode.Escape); frames(1); break;
 			case "show": Console.Write(show()); break;
+			case "dev": developerUtilities(); break;
 			default: Console.WriteLine("unknown command: " + line); break;
 		}
 	}
@@ -104,6 +105,17 @@ public static class Program
 		UICamera.Click(go);
 	}
 
+	/// <summary>The developers' logs: a timing of PerformanceTest.mutl, the call stack, the hands.</summary>
+	private static void developerUtilities()
+	{
+		PerformanceTest.test(new PerformanceTest.Fun[] { PerformanceTest.mutl });
+		Utils.printStackInfo();
+		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(PositionTracker)))
+		{
+			((PositionTracker)o).logPosition();
+		}
+	}
+
 	public static string show()
 	{
 		List<string> lines = new List<string> { "scene " + Application.loadedLevelName + " level " + PlayingData.levelNumber };
@@ -129,12 +141,16 @@ public static class Program
 			for (int i = 0; i < root.transform.childCount; i++)
 			{
 				Transform child = root.transform.GetChild(i);
-				if (child.gameObject.activeSelf && child.GetComponent<UILabel>() == null)
+				if (child.gameObject.activeSelf && child.localScale.x > 0 && child.GetComponent<UILabel>() == null)
 				{
 					open.Add(child.name);
 				}
 			}
 			lines.Add("shown: " + string.Join(", ", open));
+		}
+		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(UISlider)))
+		{
+			lines.Add(o.name + " slider " + ((UISlider)o).value.ToString("F2"));
 		}
 		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(UILabel)))
 		{

@@ -150,8 +150,8 @@ public static class Scenes
 		restartButton("RestartButton", pausePanel, stage, pausePanel);
 		quitButton("QuitButton", pausePanel);
 
-		ui.myFail = hidden("FailPanel", root).AddComponent<FailPanel>();
-		ui.myVectory = hidden("VectoryPanel", root).AddComponent<VectoryPanel>();
+		ui.myFail = add<FailPanel>("FailPanel", root);
+		ui.myVectory = add<VectoryPanel>("VectoryPanel", root);
 		GameObject failButtons = resultPanel(ui.myFail.gameObject, "Fail");
 		restartButton("FailRestart", failButtons, stage, null);
 		ui.myFail.buttonArea = failButtons;
@@ -222,9 +222,14 @@ public static class Scenes
 		quit.sceneSwitch = quit.gameObject.AddComponent<SceneSwitch>();
 	}
 
-	/// <summary>The panel's tween, its labels' parent and a button area with a quit button.</summary>
+	/// <summary>
+	/// The panel waits scaled to nothing, so that its Start has set the flags, until its tween
+	/// grows it; its button area waits hidden, with a quit button.
+	/// </summary>
 	private static GameObject resultPanel(GameObject panel, string prefix)
 	{
+		panel.transform.localScale = Vector3.zero;
+		panel.AddComponent<TweenScale>().from = Vector3.zero;
 		panel.AddComponent<UIPlayTween>();
 		GameObject buttons = hidden(prefix + "Buttons", panel);
 		buttons.AddComponent<UIPlayTween>();
