@@ -63,6 +63,8 @@ public static class Scenes
 	{
 		GameObject root = make("UI Root", null);
 		root.transform.position = new Vector3(1000, 0, 0);
+		// As NGUI's UIRoot: the 480 pixels of the screen's height are 2 units of the world.
+		root.transform.localScale = Vector3.one * (2f / 480);
 		return root;
 	}
 

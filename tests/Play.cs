@@ -12,6 +12,7 @@ public static class Play
 		Engine.Reset();
 		PlayerPrefs.DeleteAll();
 		MathU.rand = new System.Random(7);
+		Random.InitState(7);
 		if (saved != null)
 		{
 			saved();

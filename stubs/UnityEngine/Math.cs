@@ -249,6 +249,8 @@ namespace UnityEngine
 	{
 		private static System.Random rand = new System.Random();
 
+		public static void InitState(int seed) { rand = new System.Random(seed); }
+
 		public static float Range(float min, float max) { return (float)(rand.NextDouble() * (max - min) + min); }
 	}
 }
