@@ -102,6 +102,8 @@ public class InterfaceTests
 		Assert.Equal("0", match.stage.gameUI.blueScore.label.text);
 		Assert.Equal(1, Time.timeScale);
 		Assert.Equal(PlayerStates.ServeBall, match.redTeam.player2.getPlayerState());
+		Program.click("PauseButton");
+		Assert.NotNull(GameObject.Find("PausePanel/ResumeButton"));
 	}
 
 	[Fact]

@@ -92,6 +92,16 @@ public class UIPlayTween : MonoBehaviour
 	public void Play(bool forward)
 	{
 		GameObject target = tweenTarget != null ? tweenTarget : gameObject;
+		// A target hidden whole, children and all, comes back whole.
+		bool hiddenWhole = true;
+		for (int i = 0; i < target.transform.childCount; i++)
+		{
+			hiddenWhole &= !target.transform.GetChild(i).gameObject.activeSelf;
+		}
+		if (hiddenWhole)
+		{
+			target.SetActiveRecursively(true);
+		}
 		target.SetActive(true);
 		playing = new List<UITweener>();
 		foreach (UITweener tween in target.GetComponentsInChildren<UITweener>())

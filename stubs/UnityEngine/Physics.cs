@@ -8,7 +8,6 @@ namespace UnityEngine
 	{
 		public Vector3 velocity;
 		public Vector3 angularVelocity;
-		public bool useGravity = true;
 
 		public Vector3 position
 		{
@@ -69,9 +68,8 @@ namespace UnityEngine
 			}
 			foreach (Rigidbody body in bodies)
 			{
-				Vector3 g = body.useGravity ? gravity : Vector3.zero;
-				body.position = body.position + body.velocity * dt + g * (dt * dt / 2);
-				body.velocity = body.velocity + g * dt;
+				body.position = body.position + body.velocity * dt + gravity * (dt * dt / 2);
+				body.velocity = body.velocity + gravity * dt;
 				SphereCollider sphere = body.GetComponent<SphereCollider>();
 				if (sphere == null)
 				{

@@ -7,7 +7,6 @@ namespace UnityEngine
 {
 	public enum WrapMode
 	{
-		Default = 0,
 		Once = 1,
 		Loop = 2,
 		ClampForever = 8
@@ -38,9 +37,6 @@ namespace UnityEngine
 		private Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		public WrapMode wrapMode;
 
-		/// <summary>The clip that was last played or faded in.</summary>
-		public string current { get; private set; }
-
 		public AnimationState this[string name]
 		{
 			get
@@ -69,7 +65,6 @@ namespace UnityEngine
 			state.enabled = true;
 			state.weight = 1;
 			state.normalizedTime = 0;
-			current = name;
 			return true;
 		}
 
