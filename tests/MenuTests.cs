@@ -125,6 +125,7 @@ public class MenuTests
 	public void storePurchasesAreAnsweredUnpaidAndEscapeClosesTheDialogAfterAnAd()
 	{
 		Play.start("main");
+		Assert.Equal("jianada", GameObject.Find("CountryFlag").GetComponent<UISprite>().spriteName);
 		Program.click("StoreButton");
 		Program.wait(0.1f);
 		Program.click("2/Buy");
