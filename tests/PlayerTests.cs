@@ -104,6 +104,9 @@ public class PlayerTests
 		Assert.Equal(Player.PlayerRole.MainPlayer, match.redTeam.player2.getPlayerRole());
 		Assert.Equal(Player.PlayerRole.AssistPlayer, match.redTeam.player1.getPlayerRole());
 		Assert.Equal(Player.PlayerRole.ToBeDecided, match.blueTeam.player1.getPlayerRole());
+		// The camera followed the user's server to the serve spot, 7 behind it.
+		Assert.True(Play.until(() => match.touchToStart.gameObject.activeSelf));
+		Assert.Equal(ServeBall.SERVE_POS.z + 7, Camera.main.transform.position.z, 2);
 		List<Contact> contacts = recordContacts(match);
 		Assert.True(Play.play(match, () => contacts.Count > 0));
 		Engine.Step(Program.FRAME);
