@@ -118,7 +118,8 @@ public static class Program
 
 	public static string show()
 	{
-		List<string> lines = new List<string> { "scene " + Application.loadedLevelName + " level " + PlayingData.levelNumber };
+		List<string> lines = new List<string> { "scene " + Application.loadedLevelName + " level " + PlayingData.levelNumber
+			+ string.Format(" time {0:F2}", Time.time) + (Time.timeScale == 0 ? " (stopped)" : "") };
 		Match match = UnityEngine.Object.FindObjectOfType(typeof(Match)) as Match;
 		if (match != null)
 		{
