@@ -350,6 +350,8 @@ public class AbstractClickBall:PlayerState
 	{
 		if(getPlayer().isControlledRole() && isAutoSetDragHint())
 		{
+			// Only a swipe made during this touch's hint counts.
+			getPlayer().getMatch().stage.gameUI.getDragDetector().deleteDrag();
 			startDragHint(getAniPreTime());
 		}
 		

@@ -243,6 +243,7 @@ public class DigBall : AbstractClickBall, PlayerStates.CandidateClickState
             float vz = MathU.randF(0, 1.0f) * p.getWhichPartGround();
 
             result = VolleyBall.getFlyVel(MathU.randF(5.5f, 5.5f), vx, vz);
+            e.setForPartner(true);
         }
         else
         {//回弹的话 垂直方向反向 整体速度减小

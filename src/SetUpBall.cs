@@ -105,6 +105,7 @@ public class SetUpBall : AbstractClickBall, PlayerStates.CandidateClickState
 		}
 		result.x = num2 - position2.x;
 		result.z = num3 - position2.z;
+		e.setForPartner(true);
 		return VolleyBall.getFlyVel(num, result.x, result.z);
 	}
 

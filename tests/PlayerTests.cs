@@ -80,6 +80,42 @@ public class PlayerTests
 	}
 
 	[Fact]
+	public void afterABlueSetTheRedPlayersStayOnTheirSideUntilTheSpike()
+	{
+		Contact set = playUntilContact(PlayerClickBall.SETUP);
+		Assert.False(set.clicker.isRedTeam());
+		Match match = Play.match();
+		bool spikeBegun = false;
+		match.preHandler += e =>
+		{
+			PlayerClickBall click = e as PlayerClickBall;
+			spikeBegun |= click != null && click.clickType == PlayerClickBall.SPIKE && click.phase == PlayerClickBall.BEGIN;
+		};
+		Assert.True(Play.until(() =>
+		{
+			foreach (Player red in new[] { match.redTeam.player1, match.redTeam.player2 })
+			{
+				Assert.NotEqual(PlayerStates.RecevieBall, red.getPlayerState());
+				Assert.True(red.transform.position.z > 0);
+			}
+			return spikeBegun;
+		}));
+	}
+
+	[Fact]
+	public void aSwipeBeforeATouchsDragHintDoesNotFireIt()
+	{
+		Play.startLessonsDone(1);
+		Match match = Play.match();
+		List<Contact> contacts = recordContacts(match);
+		// The red set is played with a swipe on its drag hint; the spike that follows gets none.
+		Assert.True(Play.play(match, () => contacts.Exists(c => c.type == PlayerClickBall.SETUP && c.clicker.isRedTeam()), 300));
+		contacts.Clear();
+		Assert.True(Play.until(() => match.getMatchState() != Match.MatchState.PLAYING));
+		Assert.DoesNotContain(contacts, c => c.clicker.isRedTeam());
+	}
+
+	[Fact]
 	public void theForecastMeetsTheBallsFlight()
 	{
 		Play.startLessonsDone(1);
