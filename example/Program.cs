@@ -29,12 +29,16 @@ public static class Program
 		return 0;
 	}
 
-	/// <summary>Starts a scene; a game plays the level given, as the level chooser would set it.</summary>
+	/// <summary>
+	/// Starts a scene; a game plays the level given, as the level chooser would set it. As in Unity,
+	/// the scene's first frame runs before any input.
+	/// </summary>
 	public static void start(string scene, int level)
 	{
 		Engine.sceneBuilder = Scenes.build;
 		PlayingData.levelNumber = level;
 		Engine.LoadScene(scene);
+		frames(1);
 	}
 
 	public static void run(string line)
@@ -145,9 +149,25 @@ public static class Program
 				if (child.gameObject.activeSelf && child.localScale.x > 0 && child.GetComponent<UILabel>() == null)
 				{
 					open.Add(child.name);
+					for (int j = 0; j < child.childCount; j++)
+					{
+						Transform inner = child.GetChild(j);
+						if (inner.gameObject.activeSelf && inner.localScale.x > 0 && inner.GetComponent<UILabel>() == null)
+						{
+							open.Add(child.name + "/" + inner.name);
+						}
+					}
 				}
 			}
 			lines.Add("shown: " + string.Join(", ", open));
+		}
+		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(UISprite)))
+		{
+			UISprite flag = (UISprite)o;
+			if (flag.name.EndsWith("Flag") && flag.transform.parent.localScale.x > 0)
+			{
+				lines.Add(string.Format("{0}/{1}: flag {2}", flag.transform.parent.name, flag.name, flag.spriteName));
+			}
 		}
 		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(UISlider)))
 		{

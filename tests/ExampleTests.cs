@@ -29,7 +29,7 @@ public class ExampleTests
 	[Fact]
 	public void aTapStartsTheServeAndEverySceneShowsItsState()
 	{
-		string shown = type("game", "wait 1", "show", "tap", "wait 3", "show");
+		string shown = type("game", "show", "wait 1", "show", "tap", "wait 3", "show");
 		string afterTap = shown.Substring(shown.LastIndexOf("scene game"));
 		Assert.Contains("red2 ServeBall MainPlayer", afterTap);
 		Assert.Contains("ball at", afterTap);

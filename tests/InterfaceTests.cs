@@ -116,6 +116,7 @@ public class InterfaceTests
 		Program.wait(0.1f);
 		Program.click("PausePanel/RestartButton");
 		Assert.True(NoEnergyUI.instance.dialog.activeSelf);
+		Assert.Contains("NoEnergyUI/NoEnergyDialog", Program.show());
 		Program.wait(1);
 		Assert.Equal(1, match.redTeam.getScore());
 		Assert.Equal(1, EnergyCT.getEnergyNum());

@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>Starts a scene afresh, with nothing saved, as on a new install.</summary>
 public static class Play
 {
-	/// <summary>Anything that `saved` keeps is there before the scene starts; one frame runs.</summary>
+	/// <summary>Anything that `saved` keeps is there before the scene starts.</summary>
 	public static void start(string scene, int level = 0, System.Action saved = null)
 	{
 		Engine.Reset();
@@ -18,7 +18,6 @@ public static class Play
 			saved();
 		}
 		Program.start(scene, level);
-		Engine.Step(Program.FRAME);
 	}
 
 	/// <summary>Steps frames until the condition holds; false if it does not within the time.</summary>

@@ -1,5 +1,5 @@
-// Stand-in for the Adunion4Unity ad SDK: it records the ads it is asked to show, and reports the
-// end of a video one frame later through the game's AdVedioCallBack, as the SDK would.
+// Stand-in for the Adunion4Unity ad SDK: it records and prints the ads it is asked to show, and
+// reports the end of a video one frame later through the game's AdVedioCallBack, as the SDK would.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -26,12 +26,14 @@ public class Adunion4Unity : MonoBehaviour
 	public void ShowVideoAd(string adId)
 	{
 		shown.Add("video " + adId);
+		Debug.Log("ad: video " + adId);
 		videoEnds++;
 	}
 
 	public void ShowFullScreenAd(string adId)
 	{
 		shown.Add("full screen " + adId);
+		Debug.Log("ad: full screen " + adId);
 	}
 
 	void Update()
