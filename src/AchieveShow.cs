@@ -74,8 +74,8 @@ public class AchieveShow : MonoBehaviour {
 		}
 		else
 		{
-			// The last tier is pushed to the bottom by adding 60 to its current name.
-			name = (int.Parse(name)+60).ToString();
+			// The last tier is pushed to the bottom by adding 200 to its current name.
+			name = (int.Parse(name)+200).ToString();
 			collectButton.SetActiveRecursively(false);
 		}
 		// The grid is sorted again so the changed names take effect.

@@ -74,9 +74,9 @@ public class ActionHolder {
 		action.actionRemoved(completed);
 
         //if pooled obj auto recycle
-        if (typeof(Pools.Poolable).IsInstanceOfType(this))
+        if (typeof(Pools.Poolable).IsInstanceOfType(action))
         {
-            Pools.recycle(this as Pools.Poolable);
+            Pools.recycle(action as Pools.Poolable);
         }
     }
 

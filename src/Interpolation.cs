@@ -187,8 +187,8 @@ public class Interpolation{
     		getPower2ABC(run1StartPoint, startEnd, atanAvg, out a, out b, out c);
 
             run2 = new Power2();
-    		//the run2 restricted tan must equal to 2a * x + b
-            float tan = 2 * a * run1StartPoint.x + b;
+    		//the run2 restricted tan must equal to 2a * x + b; with no run1 phase, run2 starts at startEnd with atanAvg
+            float tan = MathU.fEqual(xRun1Run2, xStartRun1) ? atanAvg : 2 * a * run1StartPoint.x + b;
 
             run2.init(new Vector2(1, 1), run1StartPoint, tan);
         }
@@ -196,7 +196,8 @@ public class Interpolation{
     	public float interFun(float progress){
     		if(progress < xStartRun1){
     			return start.interFun(progress);
-    		}else if(progress < xRun1Run2){
+    		}else if(progress < xRun1Run2 || MathU.fEqual(xRun1Run2, 1)){
+    			// with no run2 phase, run1 ends at (1, 1)
     			return run1.interFun(progress);
     		}else{
     			return run2.interFun(progress);

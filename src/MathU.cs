@@ -148,10 +148,6 @@ public class MathU {
     /// </param>
     public static Vector3 fixVelAlongDrag(Vector3 defaultVel, Vector2 dragDir, float deltaAngle, float angleScale) {
 
-		// The drag is mapped into the upper half-plane and its deviation from 90 degrees is scaled
-		// before any test.
-		dragDir = scaleDragDir(dragDir, angleScale);
-
 		if (fEqual(defaultVel.sqrMagnitude, 0)) {
 			return defaultVel;
 		}
@@ -159,6 +155,9 @@ public class MathU {
 		if (fEqual(dragDir.sqrMagnitude, 0)) {
 			return defaultVel;
 		}
+
+		// The drag is mapped into the upper half-plane and its deviation from 90 degrees is scaled.
+		dragDir = scaleDragDir(dragDir, angleScale);
 		
 		//move drag dir out into 0 - 180 degree, otherwise angle cannot get true val
 		if (dragDir.y < 0f) {

@@ -96,7 +96,7 @@ public class MoveTo
 		{
 			Vector3 cameraDest = dest;
 			cameraDest.z = Mathf.Clamp(cameraDest.z, 3.5f, float.MaxValue);
-			player.tellCameraPlayerGoto(dest);
+			player.tellCameraPlayerGoto(cameraDest);
 		}
 		
 		// Total time until arrival, delay included.

@@ -125,7 +125,7 @@ public class ReceiveBall : AbstractClickBall, PlayerStates.CandidateClickState
 				{
 					// A best-rated drag (2) with the partner within beforeNet of the net gives a
 					// higher 5.2 pass, marks a bonus, and skips WaitPassBall.
-					if (base.resultDragHint(userOp.dragStartTime) == 2 && player3.transform.position.z <= this.beforeNet)
+					if (base.resultDragHint(userOp.dragStartTime) == 2 && Mathf.Abs(player3.transform.position.z) <= this.beforeNet)
 					{
 						flyVel = VolleyBall.getFlyVel(5.2f, vector.x, vector.z);
 						e.setIsBonus(true);

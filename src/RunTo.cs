@@ -45,10 +45,10 @@ public class RunTo
 	public float init(Player player, float speed, float rSpeed, Vector3 dest, Quaternion targetRotate, RunEndCallBack callBack, bool playAni, Interpolation.InterFun fun, float delayTime)
 	{
 		delayTime = Mathf.Clamp(delayTime, 0, float.MaxValue);
-		this.rSpeed = rSpeed;
 		//if rSpeed < 0 means player will turn around immediately and the animation is not smooth...
 		if(rSpeed <= 0)
 			rSpeed = player.getRawRotateSpeed();
+		this.rSpeed = rSpeed;
 		runToIsExecuting = true;
 		runCallBack = callBack;
 		this.player = player;
@@ -101,10 +101,11 @@ public class RunTo
 	private void checkRunToEnded()
 	{
 		// The run ends only when both the move and the second turn are done.
-		if(runCallBack != null && moveEnded && rotateEnded)
+		if(runToIsExecuting && moveEnded && rotateEnded)
 		{
 			runToIsExecuting = false;
-			runCallBack();
+			if(runCallBack != null)
+				runCallBack();
 		}
 	}
 	

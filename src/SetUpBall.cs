@@ -85,13 +85,13 @@ public class SetUpBall : AbstractClickBall, PlayerStates.CandidateClickState
 		}
 		float num2 = position.x;
 		// Target z is 0.3..0.7 from the net in this player's half; a run over 5 moves it a further
-		// 1 toward the net.
+		// 1 from the net, toward the partner.
 		float num3 = MathU.randF(0.3f, 0.7f) * player.getWhichPartGround();
 		Vector3 vector = position - new Vector3(num2, 0f, num3);
 		float magnitude = vector.magnitude;
 		if (magnitude > 5f)
 		{
-			num3 -= 1f;
+			num3 += player.getWhichPartGround();
 			Debug.Log("after setup, partner need run : " + magnitude + "  self:" + player.name);
 		}
 		if (magnitude > 3f)

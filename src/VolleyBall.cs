@@ -123,9 +123,9 @@ public class VolleyBall : MatchBehavior {
 		position.x = this.transform.position.x;
 		position.z = this.transform.position.z;
 		shadow.transform.position = position;
-		// The scale shrinks linearly from 1.6 as the shadow's own y rises above 2 and is clamped
+		// The scale shrinks linearly from 1.6 as the ball's y rises above 2 and is clamped
 		// to [0.03, 1.6]. For example, y = 4.5 gives 1.6 * 0.5 = 0.8.
-		float shadowScale = Mathf.Clamp(1.6f * (1 - (position.y - 2) / 5), 0.03f, 1.6f);
+		float shadowScale = Mathf.Clamp(1.6f * (1 - (this.transform.position.y - 2) / 5), 0.03f, 1.6f);
 		// The shadow is hidden by scaling it to zero whenever the match is not playing.
 		if (match.getMatchState() != Match.MatchState.IsPlaying)
 		{

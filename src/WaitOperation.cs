@@ -52,9 +52,9 @@ public class WaitOperation : PlayerState {
 	private void runToEnd(){
 		float receiveTime = getLatestReceiveTimestamp();
 		float spikeTime = getLatestSpikeTimestamp();
-		// The deadline is the later of the two latest start times, so the player can still choose
-		// either action until then.
-		deadLine = Mathf.Max(receiveTime , spikeTime);
+		// The deadline is the earlier of the two latest start times, so either action can still
+		// start in time when the player chooses it.
+		deadLine = Mathf.Min(receiveTime , spikeTime);
 		ignoreInput = false;
 		if(deadLine > Time.time){
 			float timeLeft = deadLine - Time.time;

@@ -98,11 +98,19 @@ public class MenuTests
 
 		Program.click("11/Collect");
 		Assert.Equal(5, PlayingData.getMyDiamond());
-		Assert.Equal("11 33 42 45 48 51 67 71 202".Replace("11 ", ""), rowOrder(grid));
-		Assert.Null(GameObject.Find("71/Collect"));
+		// A group's last tier, once collected, goes to the bottom with the finished groups.
+		Assert.Equal("33 42 45 48 51 67 202 211", rowOrder(grid));
+		Assert.Null(GameObject.Find("211/Collect"));
 		Program.wait(0.1f);
 		Assert.Null(GameObject.Find("FlyCoin"));
 		Assert.Null(GameObject.Find("FlyDiamond"));
+
+		// A finished action that came from a pool goes back to it.
+		Action pooled = Pools.obtain(typeof(Action)) as Action;
+		ActionHolder holder = new ActionHolder();
+		holder.addAction(pooled);
+		holder.update();
+		Assert.Same(pooled, Pools.obtain(typeof(Action)));
 	}
 
 	[Fact]

@@ -67,6 +67,20 @@ public class PlayerTests
 		Assert.True(set.velocity.y > 0);
 		Assert.True(set.landing.z * set.clicker.getWhichPartGround() > 0);
 		Assert.Equal(PlayerStates.SpikeBall, set.clicker.getFriendPlayer().getPlayerState());
+
+		// A setter 1 from the net whose partner waits 7 back sets the ball back toward him, not
+		// over the net.
+		Match match = Play.match();
+		match.redTeam.player1.setPlayerPosition(new Vector3(0, 0, 1));
+		match.redTeam.player2.setPlayerPosition(new Vector3(0, 0, 7));
+		SetProbe probe = new SetProbe(match.redTeam.player1);
+		Assert.True(probe.set(Pools.obtain(typeof(PlayerClickBall)) as PlayerClickBall).z > 0);
+	}
+
+	private class SetProbe : SetUpBall
+	{
+		public SetProbe(Player player) : base(new PlayerStates(player)) { }
+		public Vector3 set(PlayerClickBall click) { return checkClickEnd(click, null); }
 	}
 
 	[Fact]
@@ -143,6 +157,10 @@ public class PlayerTests
 		// The camera followed the user's server to the serve spot, 7 behind it.
 		Assert.True(Play.until(() => match.touchToStart.gameObject.activeSelf));
 		Assert.Equal(ServeBall.SERVE_POS.z + 7, Camera.main.transform.position.z, 2);
+		// A run to the net takes the camera no nearer than 7 behind z = 3.5.
+		new MoveTo().init(match.redTeam.player1, 5, new Vector3(1, 0, 0.4f), null, false, null);
+		Program.wait(0.6f);
+		Assert.Equal(3.5f + 7, Camera.main.transform.position.z, 2);
 		List<Contact> contacts = recordContacts(match);
 		Assert.True(Play.play(match, () => contacts.Count > 0));
 		Engine.Step(Program.FRAME);
@@ -152,6 +170,29 @@ public class PlayerTests
 		Assert.Equal(PlayerStates.AssistReceiveBall, assist.getPlayerState());
 		Assert.True((contacts[0].landing - main.transform.position).magnitude <= (contacts[0].landing - assist.transform.position).magnitude + 0.5f);
 		Assert.Equal(PlayerStates.BlockBall, match.redTeam.player1.getPlayerState());
+	}
+
+	[Fact]
+	public void aRunEndsWhateverItsTurnSpeedOrEasingPhasesAndATapKeepsTheTouchsFlight()
+	{
+		Play.startLessonsDone(1);
+		Match match = Play.match();
+		Assert.True(Play.until(() => match.touchToStart.gameObject.activeSelf));
+		Player blue = match.blueTeam.player1;
+		bool ended = false;
+		RunTo run = new RunTo();
+		run.init(blue, 5, 0, blue.transform.position + new Vector3(2, 0, 0), Quaternion.LookRotation(new Vector3(-1, 0, 0)), () => ended = true, false, null, 0);
+		Assert.True(Play.until(() => { run.updateRunTo(); return ended; }, 5));
+		Assert.False(run.isRunning());
+
+		foreach (Interpolation.InterFun ease in new[] { Interpolation.getPhasePower2(0.2f, 0, 0.6f, 0.3f), Interpolation.getPhasePower2(0.2f, 0.6f, 0, 0.3f) })
+		{
+			Assert.False(float.IsNaN(ease(0.5f)));
+			Assert.Equal(1, ease(1), 3);
+		}
+
+		Vector3 flight = new Vector3(1, 4, -6);
+		Assert.Equal(flight, MathU.fixVelAlongDrag(flight, new Vector2(0, 0), 22f, 1.5f));
 	}
 
 	[Fact]
