@@ -105,7 +105,7 @@ public class ReceiveBall : AbstractClickBall, PlayerStates.CandidateClickState
 		if (flag)
 		{
 			Player player2 = player;
-			Player player3 = player2.team.getPlayer(Player.PlayerRole.AssistPlayer);
+			Player player3 = player2.getFriendPlayer();
 			Vector3 vector = player3.transform.position - player2.transform.position;
 			// Aim at three quarters of the way to the partner, then jitter x by up to 0.5.
 			vector *= 0.75f;

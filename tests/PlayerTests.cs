@@ -58,6 +58,17 @@ public class PlayerTests
 		Assert.True(receive.forPartner);
 		Assert.True(receive.landing.z * receive.clicker.getWhichPartGround() > 0);
 		Assert.Equal(PlayerStates.SetUpBall, receive.clicker.getFriendPlayer().getPlayerState());
+
+		// With both players main, as when the other side returns the ball on its first touch, the
+		// receive still goes to the partner.
+		Match match = Play.match();
+		List<Contact> contacts = recordContacts(match);
+		Player red = null;
+		Assert.True(Play.play(match, () => (red = System.Array.Find(new[] { match.redTeam.player1, match.redTeam.player2 },
+			p => p.getPlayerState() == PlayerStates.RecevieBall)) != null, 300));
+		red.getFriendPlayer().setPlayerRole(Player.PlayerRole.MainPlayer);
+		Assert.True(Play.play(match, () => match.getMatchState() != Match.MatchState.PLAYING));
+		Assert.Contains(contacts, c => c.type == PlayerClickBall.RECEIVE && c.clicker == red && c.forPartner);
 	}
 
 	[Fact]
