@@ -53,7 +53,7 @@ public class PlayerStates : StateManager
 	/// </summary>
 	public static string getStateStr(int stateIndex)
 	{
-		string[] array = new string[]
+		string[] names = new string[]
 		{
 			"IdleBreath",
 			"TeamPrepare",
@@ -67,11 +67,11 @@ public class PlayerStates : StateManager
 			"SetUpBall",
 			"BlockBall"
 		};
-		if (stateIndex < 0 || stateIndex >= array.Length)
+		if (stateIndex < 0 || stateIndex >= names.Length)
 		{
 			return "InvalidState:" + stateIndex;
 		}
-		return array[stateIndex];
+		return names[stateIndex];
 	}
 
 	public override void switchState(int stateIndex)
@@ -81,34 +81,34 @@ public class PlayerStates : StateManager
 
 	public override void init()
 	{
-		IdleBreath state = new IdleBreath(this);
-		TeamPrepare state2 = new TeamPrepare(this);
-		ServeBall state3 = new ServeBall(this);
+		IdleBreath idleBreath = new IdleBreath(this);
+		TeamPrepare teamPrepare = new TeamPrepare(this);
+		ServeBall serveBall = new ServeBall(this);
 		ReceiveBall receiveBall = new ReceiveBall(this);
 		SpikeBall spikeBall = new SpikeBall(this);
-		DigBall state4 = new DigBall(this);
-		WaitPassBall state5 = new WaitPassBall(this);
-		WaitBallReturn state6 = new WaitBallReturn(this);
-		AssistReceiveBall state7 = new AssistReceiveBall(this);
-		SetUpBall state8 = new SetUpBall(this);
-		BlockBall state9 = new BlockBall(this);
-		WaitOperation state10 = new WaitOperation(this, receiveBall, spikeBall);
+		DigBall digBall = new DigBall(this);
+		WaitPassBall waitPassBall = new WaitPassBall(this);
+		WaitBallReturn waitBallReturn = new WaitBallReturn(this);
+		AssistReceiveBall assistReceiveBall = new AssistReceiveBall(this);
+		SetUpBall setUpBall = new SetUpBall(this);
+		BlockBall blockBall = new BlockBall(this);
+		WaitOperation waitOperation = new WaitOperation(this, receiveBall, spikeBall);
 		// Order matters: slot N must hold the state whose constant is N, so WaitBallReturn sits at
 		// 3 (WaitReturn) and ReceiveBall at 4.
 		PlayerState[] states = new PlayerState[]
 		{
-			state,
-			state2,
-			state3,
-			state6,
+			idleBreath,
+			teamPrepare,
+			serveBall,
+			waitBallReturn,
 			receiveBall,
 			spikeBall,
-			state4,
-			state5,
-			state7,
-			state8,
-			state9,
-			state10
+			digBall,
+			waitPassBall,
+			assistReceiveBall,
+			setUpBall,
+			blockBall,
+			waitOperation
 		};
 		base.init(states, PlayerStates.IdleBreathInt);
 	}
@@ -165,13 +165,13 @@ public class PlayerStates : StateManager
 	{
 		for (int i = 0; i < candidateStateIndexes.Length; i++)
 		{
-			int num = candidateStateIndexes[i];
-			AbstractState state = this.getState(num);
+			int stateIndex = candidateStateIndexes[i];
+			AbstractState state = this.getState(stateIndex);
 			if (state is PlayerStates.CandidateClickState)
 			{
 				if ((state as PlayerStates.CandidateClickState).getRecommendWeight() > 0)
 				{
-					return num;
+					return stateIndex;
 				}
 			}
 		}

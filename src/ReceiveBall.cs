@@ -17,19 +17,13 @@ public class ReceiveBall : AbstractClickBall, PlayerStates.CandidateClickState
 	{
 		int gender = m.getPlayer().getGender();
 		this.receiveData = AbstractClickBall.getClickData(ReceiveBall.maleData, ReceiveBall.femaleData, gender);
-		string aniName = ReceiveBall.ANI_RECEIVEBALL;
-		float clipDura = this.receiveData.aniDura;
-		float clickPreTime = this.receiveData.clickPreTime;
-		Vector3 relPos = this.receiveData.clickPos;
-		int unifyClickState = PlayerClickBall.RECEIVE;
-		// Per-gender value passed as the last argument to base.init; females use 1.3 instead of
-		// 1.2.
-		float z = 1.2f;
+		// The animation speed is per gender: females play it at 1.3 instead of 1.2.
+		float aniSpeed = 1.2f;
 		if (gender == Player.FEMALE)
 		{
-			z = 1.3f;
+			aniSpeed = 1.3f;
 		}
-		base.init(aniName, clipDura, clickPreTime, relPos, unifyClickState, z);
+		base.init(ReceiveBall.ANI_RECEIVEBALL, this.receiveData.aniDura, this.receiveData.clickPreTime, this.receiveData.clickPos, PlayerClickBall.RECEIVE, aniSpeed);
 	}
 
 	static ReceiveBall()
@@ -87,7 +81,7 @@ public class ReceiveBall : AbstractClickBall, PlayerStates.CandidateClickState
 		Player player = base.getPlayer();
 		// Decided once, before drag handling, so the random roll for the other team happens only
 		// once per touch.
-		bool flag = this.shouldSendToPartner();
+		bool sendToPartner = this.shouldSendToPartner();
 		if (userOp != null)
 		{
 			this.propertyVSFailed = false;
@@ -102,18 +96,17 @@ public class ReceiveBall : AbstractClickBall, PlayerStates.CandidateClickState
 			// Without a drag the touch fails with probability 1 - getDefenseOkPro(0.7, true).
 			this.propertyVSFailed = !MathU.randProbability(base.getDefenseOkPro(0.7f, true));
 		}
-		if (flag)
+		if (sendToPartner)
 		{
-			Player player2 = player;
-			Player player3 = player2.getFriendPlayer();
-			Vector3 vector = player3.transform.position - player2.transform.position;
+			Player partner = player.getFriendPlayer();
+			Vector3 toPartner = partner.transform.position - player.transform.position;
 			// Aim at three quarters of the way to the partner, then jitter x by up to 0.5.
-			vector *= 0.75f;
-			vector.x += MathU.randF(-0.5f, 0.5f);
+			toPartner *= 0.75f;
+			toPartner.x += MathU.randF(-0.5f, 0.5f);
 			// Pull z toward the net by a random 0..1, capped at the partner's distance from the
 			// net minus 0.1 so the ball stays on this side.
-			vector.z += Mathf.Min(Mathf.Abs(player3.transform.position.z) - 0.1f, MathU.randF(0f, 1f)) * -Mathf.Sign(vector.z);
-			Vector3 flyVel = VolleyBall.getFlyVel(3.7f, vector.x, vector.z);
+			toPartner.z += Mathf.Min(Mathf.Abs(partner.transform.position.z) - 0.1f, MathU.randF(0f, 1f)) * -Mathf.Sign(toPartner.z);
+			Vector3 flyVel = VolleyBall.getFlyVel(3.7f, toPartner.x, toPartner.z);
 			if (userOp != null && userOp.hasDragDir())
 			{
 				flyVel = MathU.fixVelAlongDrag(flyVel, userOp.getDragDir(), 60f, player.getDragScale());
@@ -125,9 +118,9 @@ public class ReceiveBall : AbstractClickBall, PlayerStates.CandidateClickState
 				{
 					// A best-rated drag (2) with the partner within beforeNet of the net gives a
 					// higher 5.2 pass, marks a bonus, and skips WaitPassBall.
-					if (base.resultDragHint(userOp.dragStartTime) == 2 && Mathf.Abs(player3.transform.position.z) <= this.beforeNet)
+					if (base.resultDragHint(userOp.dragStartTime) == 2 && Mathf.Abs(partner.transform.position.z) <= this.beforeNet)
 					{
-						flyVel = VolleyBall.getFlyVel(5.2f, vector.x, vector.z);
+						flyVel = VolleyBall.getFlyVel(5.2f, toPartner.x, toPartner.z);
 						e.setIsBonus(true);
 						base.setWaitEndGoto(PlayerStates.WaitReturn);
 					}
@@ -162,32 +155,32 @@ public class ReceiveBall : AbstractClickBall, PlayerStates.CandidateClickState
 			}
 			return flyVel;
 		}
-		Vector3 result = default(Vector3);
-		float num = Mathf.Abs(player.transform.position.z);
+		Vector3 result;
+		float netDis = Mathf.Abs(player.transform.position.z);
 		// Within 3 of the net the ball goes straight over: target z is the mirror of the ball's z,
 		// pushed 0.7 to 1 further along.
-		if (num <= 3f)
+		if (netDis <= 3f)
 		{
-			float num2 = player.getMatch().volleyBall.transform.position.z;
-			float num3 = -num2 * 2f;
-			num3 += Mathf.Sign(num3) * MathU.randF(0.7f, 1f);
+			float ballZ = player.getMatch().volleyBall.transform.position.z;
+			float deltaZ = -ballZ * 2f;
+			deltaZ += Mathf.Sign(deltaZ) * MathU.randF(0.7f, 1f);
 			// In the first tutorial level before tip 2 is done, the flight uses 2 instead of 0 as
 			// the third argument.
 			if (PlayingData.getTeachState(2) == 0 && PlayingData.levelNumber == 0)
 			{
-				result = VolleyBall.getFlyVelOverNet(num2, 3f, 2f, num3);
+				result = VolleyBall.getFlyVelOverNet(ballZ, 3f, 2f, deltaZ);
 			}
 			else
 			{
-				result = VolleyBall.getFlyVelOverNet(num2, 3f, 0f, num3);
+				result = VolleyBall.getFlyVelOverNet(ballZ, 3f, 0f, deltaZ);
 			}
 		}
 		else
 		{
 			// Far from the net, aim x toward the centre side by -0.5..2, and z at 8±1 into the
 			// opposite half.
-			float num4 = MathU.randF(-0.5f, 2f) * -Mathf.Sign(player.transform.position.x);
-			result = VolleyBall.getFlyVel(3f, num4, 8f + MathU.randF(-1f, 1f));
+			float deltaX = MathU.randF(-0.5f, 2f) * -Mathf.Sign(player.transform.position.x);
+			result = VolleyBall.getFlyVel(3f, deltaX, 8f + MathU.randF(-1f, 1f));
 			result.z *= -player.getWhichPartGround();
 		}
 		if (userOp != null && userOp.hasDragDir())
@@ -206,10 +199,10 @@ public class ReceiveBall : AbstractClickBall, PlayerStates.CandidateClickState
 			{
 				Audio.instance.playSound(Audio.STATE_AUDIO_NAME.DIG_BALL_OTHER);
 			}
-			float num5 = MathU.randF(0f, 1f);
+			float roll = MathU.randF(0f, 1f);
 			if (player.getGender() == Player.MALE)
 			{
-				if (num5 > 0.5f)
+				if (roll > 0.5f)
 				{
 					Audio.instance.playSound(Audio.STATE_AUDIO_NAME.MALE_SPIKE);
 				}
@@ -218,7 +211,7 @@ public class ReceiveBall : AbstractClickBall, PlayerStates.CandidateClickState
 					Audio.instance.playSound(Audio.STATE_AUDIO_NAME.MALE_DIG);
 				}
 			}
-			else if (num5 > 0.5f)
+			else if (roll > 0.5f)
 			{
 				Audio.instance.playSound(Audio.STATE_AUDIO_NAME.FEMALE_SPIKE);
 			}
@@ -245,8 +238,7 @@ public class ReceiveBall : AbstractClickBall, PlayerStates.CandidateClickState
 			{
 				return false;
 			}
-			float num = MathU.randF(0f, 1f);
-			if (num <= 0.5)
+			if (MathU.randF(0f, 1f) <= 0.5f)
 			{
 				return false;
 			}
@@ -272,7 +264,7 @@ public class ReceiveBall : AbstractClickBall, PlayerStates.CandidateClickState
 		float time = posVelSim.getTime();
 		Quaternion personRotationAtClick = this.getPersonRotationAtClick(pos);
 		Vector3 standPosition = base.getStandPosition(pos, personRotationAtClick, this.receiveData.clickPos);
-		float num = this.maxTimeOfRunRotate(standPosition, personRotationAtClick);
+		float runRotateTime = this.maxTimeOfRunRotate(standPosition, personRotationAtClick);
 		if (!base.getPlayer().isControlledRole())
 		{
 			if (PlayingData.getTeachState(2) == 0 && PlayingData.levelNumber == 0)
@@ -286,7 +278,7 @@ public class ReceiveBall : AbstractClickBall, PlayerStates.CandidateClickState
 				return 0;
 			}
 		}
-		if (time <= num + this.getAniPreTime())
+		if (time <= runRotateTime + this.getAniPreTime())
 		{
 			return 0;
 		}

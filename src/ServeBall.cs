@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 public class ServeBall : AbstractClickBall
 {
@@ -123,8 +122,7 @@ public class ServeBall : AbstractClickBall
 		{
 			a *= -1f;
 		}
-		Vector3 vector = base.getPlayer().transform.position;
-		a.x = MathU.randF(1f, 3f) * Mathf.Sign(vector.x);
+		a.x = MathU.randF(1f, 3f) * Mathf.Sign(base.getPlayer().transform.position.x);
 		return a;
 	}
 
@@ -147,8 +145,7 @@ public class ServeBall : AbstractClickBall
 	{
 		Player player = base.getPlayer();
 		GameUI gameUI = player.getMatch().stage.gameUI;
-		DragDetector.DragLog dragLog = null;
-		dragLog = gameUI.getDragDetector().getLatestDragLog();
+		DragDetector.DragLog dragLog = gameUI.getDragDetector().getLatestDragLog();
 		if (dragLog != null)
 		{
 			base.getPlayer().getMatch().touchToStart.hide();
@@ -181,8 +178,8 @@ public class ServeBall : AbstractClickBall
 	{
 		if (this.shouldAttach)
 		{
-			float num = Time.time - base.getCheckClickStartTS();
-			if (num >= this.serveData.timeToFree)
+			float heldTime = Time.time - base.getCheckClickStartTS();
+			if (heldTime >= this.serveData.timeToFree)
 			{
 				this.shouldAttach = false;
 				this.ballFreedByHand();
@@ -209,14 +206,14 @@ public class ServeBall : AbstractClickBall
 	/// </summary>
 	private Vector3 getFreeBallVel()
 	{
-		Vector3 vector = this.serveData.freePos;
-		Vector3 vector2 = this.serveData.clickPos;
-		float num = this.serveData.timeToClick - this.serveData.timeToFree;
-		Vector3 result = (vector2 - vector) / num;
-		float num2 = (vector2.y - vector.y) / num;
-		float num3 = Consts.ACCEL * num;
+		Vector3 freePos = this.serveData.freePos;
+		Vector3 clickPos = this.serveData.clickPos;
+		float flyTime = this.serveData.timeToClick - this.serveData.timeToFree;
+		Vector3 result = (clickPos - freePos) / flyTime;
+		float averageVelY = (clickPos.y - freePos.y) / flyTime;
+		float velYChange = Consts.ACCEL * flyTime;
 		int whichPartClickGround = base.getPlayer().getWhichPartGround();
-		result.y = num2 - 0.5f * num3;
+		result.y = averageVelY - 0.5f * velYChange;
 		result.x *= whichPartClickGround;
 		result.z *= whichPartClickGround;
 		return result;
@@ -243,39 +240,37 @@ public class ServeBall : AbstractClickBall
 	{
 		base.checkClickEnd(e, userOp);
 		Player player = base.getPlayer();
-		float num = 0f;
-		float num2 = 0f;
-		float num3 = 0f;
+		float height = 0f;
+		float disX = 0f;
+		float disZ = 0f;
 		if (player.getGender() == Player.MALE)
 		{
-			num = 1.2f + MathU.randF(-0.1f, 0.1f);
+			height = 1.2f + MathU.randF(-0.1f, 0.1f);
 			// z target is the far side: 11 for males, 13 for females, against the server's half;
-			// the first value is the flight value, varied by ±0.1.
-			num3 = 11f * -player.getWhichPartGround();
+			// the flight's height is varied by ±0.1.
+			disZ = 11f * -player.getWhichPartGround();
 		}
 		else
 		{
-			num = 2.6f + MathU.randF(-0.1f, 0.1f);
-			num3 = 13f * -player.getWhichPartGround();
+			height = 2.6f + MathU.randF(-0.1f, 0.1f);
+			disZ = 13f * -player.getWhichPartGround();
 		}
 		if (userOp != null && userOp.hasDragDir())
 		{
-			Vector3 flyVel = VolleyBall.getFlyVel(num, num2, num3);
+			Vector3 flyVel = VolleyBall.getFlyVel(height, disX, disZ);
 			// The first tutorial serve aims straight at the blue team's player1 and ignores the
 			// drag direction.
 			if (PlayingData.getTeachState(0) == 0)
 			{
 				PlayingData.saveTeachState(0);
-				float x = player.transform.position.x;
-				Vector3 position = base.getPlayer().getMatch().blueTeam.player1.transform.position;
-				num2 = position.x - x;
+				disX = base.getPlayer().getMatch().blueTeam.player1.transform.position.x - player.transform.position.x;
 				if (Audio.instance)
 				{
 					Audio.instance.playSound(Audio.STATE_AUDIO_NAME.SPIKE_OTHER);
-					float num4 = MathU.randF(0f, 1f);
+					float roll = MathU.randF(0f, 1f);
 					if (player.getGender() == Player.MALE)
 					{
-						if (num4 > 0.5f)
+						if (roll > 0.5f)
 						{
 							Audio.instance.playSound(Audio.STATE_AUDIO_NAME.MALE_SPIKE);
 						}
@@ -284,7 +279,7 @@ public class ServeBall : AbstractClickBall
 							Audio.instance.playSound(Audio.STATE_AUDIO_NAME.MALE_DIG);
 						}
 					}
-					else if (num4 > 0.5f)
+					else if (roll > 0.5f)
 					{
 						Audio.instance.playSound(Audio.STATE_AUDIO_NAME.FEMALE_SPIKE);
 					}
@@ -293,14 +288,14 @@ public class ServeBall : AbstractClickBall
 						Audio.instance.playSound(Audio.STATE_AUDIO_NAME.FEMALE_DIG);
 					}
 				}
-				return VolleyBall.getFlyVel(num, num2, num3);
+				return VolleyBall.getFlyVel(height, disX, disZ);
 			}
-			Vector2 vector = userOp.getDragDir();
-			if (MathU.fEqual(vector.sqrMagnitude, 0f))
+			Vector2 dragDir = userOp.getDragDir();
+			if (MathU.fEqual(dragDir.sqrMagnitude, 0f))
 			{
 				// A zero drag becomes a mostly forward direction with a little random sideways
 				// spread.
-				vector.Set(MathU.randF(-0.2f, 0.2f), 1f);
+				dragDir.Set(MathU.randF(-0.2f, 0.2f), 1f);
 			}
 			if (base.resultDragHint(userOp.dragStartTime) == 1)
 			{
@@ -320,10 +315,10 @@ public class ServeBall : AbstractClickBall
 				{
 					Audio.instance.playSound(Audio.STATE_AUDIO_NAME.SPIKE_OTHER);
 				}
-				float num5 = MathU.randF(0f, 1f);
+				float roll = MathU.randF(0f, 1f);
 				if (player.getGender() == Player.MALE)
 				{
-					if (num5 > 0.5f)
+					if (roll > 0.5f)
 					{
 						Audio.instance.playSound(Audio.STATE_AUDIO_NAME.MALE_SPIKE);
 					}
@@ -332,7 +327,7 @@ public class ServeBall : AbstractClickBall
 						Audio.instance.playSound(Audio.STATE_AUDIO_NAME.MALE_DIG);
 					}
 				}
-				else if (num5 > 0.5f)
+				else if (roll > 0.5f)
 				{
 					Audio.instance.playSound(Audio.STATE_AUDIO_NAME.FEMALE_SPIKE);
 				}
@@ -341,21 +336,19 @@ public class ServeBall : AbstractClickBall
 					Audio.instance.playSound(Audio.STATE_AUDIO_NAME.FEMALE_DIG);
 				}
 			}
-			return MathU.fixVelAlongDrag(flyVel, vector, 22f, player.getDragScale());
+			return MathU.fixVelAlongDrag(flyVel, dragDir, 22f, player.getDragScale());
 		}
 		// Without a drag, x is random within the player range minus 1 at each side, relative to
 		// the server.
-		float x2 = player.transform.position.x;
-		float num6 = Consts.PLAYER_MIN_X - x2 + 1f;
-		float num7 = Consts.PLAYER_MAX_X - x2 - 1f;
-		num2 += MathU.randF(num6, num7);
+		float x = player.transform.position.x;
+		disX += MathU.randF(Consts.PLAYER_MIN_X - x + 1f, Consts.PLAYER_MAX_X - x - 1f);
 		if (Audio.instance)
 		{
 			Audio.instance.playSound(Audio.STATE_AUDIO_NAME.SPIKE_OTHER);
-			float num8 = MathU.randF(0f, 1f);
+			float roll = MathU.randF(0f, 1f);
 			if (player.getGender() == Player.MALE)
 			{
-				if (num8 > 0.5f)
+				if (roll > 0.5f)
 				{
 					Audio.instance.playSound(Audio.STATE_AUDIO_NAME.MALE_SPIKE);
 				}
@@ -364,7 +357,7 @@ public class ServeBall : AbstractClickBall
 					Audio.instance.playSound(Audio.STATE_AUDIO_NAME.MALE_DIG);
 				}
 			}
-			else if (num8 > 0.5f)
+			else if (roll > 0.5f)
 			{
 				Audio.instance.playSound(Audio.STATE_AUDIO_NAME.FEMALE_SPIKE);
 			}
@@ -373,7 +366,7 @@ public class ServeBall : AbstractClickBall
 				Audio.instance.playSound(Audio.STATE_AUDIO_NAME.FEMALE_DIG);
 			}
 		}
-		return VolleyBall.getFlyVel(num, num2, num3);
+		return VolleyBall.getFlyVel(height, disX, disZ);
 	}
 
 	/// <summary>
@@ -383,7 +376,7 @@ public class ServeBall : AbstractClickBall
 	protected override void waitEndStateSwitch(int toState)
 	{
 		base.waitEndStateSwitch(PlayerStates.invalidState);
-		Match.addDelayTask(new Action<object>(this.switchToWaitReturn), 0.1f);
+		Match.addDelayTask(this.switchToWaitReturn, 0.1f);
 	}
 
 	private void switchToWaitReturn(object param)

@@ -16,12 +16,7 @@ public class SetUpBall : AbstractClickBall, PlayerStates.CandidateClickState
 	public SetUpBall(PlayerStates m) : base(m, 1f, 1.5f)
 	{
 		this.setUpData = AbstractClickBall.getClickData(SetUpBall.maleData, SetUpBall.femaleData, m.getPlayer().getGender());
-		string aniName = SetUpBall.ANI_SETUPBALL;
-		float clipDura = this.setUpData.aniDura;
-		float clickPreTime = this.setUpData.clickPreTime;
-		Vector3 relPos = this.setUpData.clickPos;
-		int unifyClickState = PlayerClickBall.SETUP;
-		base.init(aniName, clipDura, clickPreTime, relPos, unifyClickState);
+		base.init(SetUpBall.ANI_SETUPBALL, this.setUpData.aniDura, this.setUpData.clickPreTime, this.setUpData.clickPos, PlayerClickBall.SETUP);
 	}
 
 	static SetUpBall()
@@ -49,9 +44,9 @@ public class SetUpBall : AbstractClickBall, PlayerStates.CandidateClickState
 	/// </summary>
 	protected override float getRunDelayTime(float maxDelayTime)
 	{
-		float num = base.getRunDelayTime(maxDelayTime);
-		num /= 3f;
-		return Mathf.Min(0.15f, num);
+		float delayTime = base.getRunDelayTime(maxDelayTime);
+		delayTime /= 3f;
+		return Mathf.Min(0.15f, delayTime);
 	}
 
 	protected override float runTo()
@@ -73,40 +68,36 @@ public class SetUpBall : AbstractClickBall, PlayerStates.CandidateClickState
 		base.checkClickEnd(e, userOp);
 		Player player = base.getPlayer();
 		Player friendPlayer = player.getFriendPlayer();
-		Vector3 position = friendPlayer.transform.position;
-		Vector3 position2 = player.transform.position;
-		Vector3 result = default(Vector3);
-		// The value starts at 2.6..3.1, adds 1.9 unless the first touch was a dig, adds 2 if the
+		Vector3 friendPos = friendPlayer.transform.position;
+		Vector3 selfPos = player.transform.position;
+		// The height starts at 2.6..3.1, adds 1.9 unless the first touch was a dig, adds 2 if the
 		// partner must run over 3, and drops 1.4 if the partner is within 1.5 and it is over 4.
-		float num = 2.6f + MathU.randF(0f, 0.5f);
+		float height = 2.6f + MathU.randF(0f, 0.5f);
 		if (player.team.getClickType(1) != PlayerClickBall.DIG)
 		{
-			num += 1.9f;
+			height += 1.9f;
 		}
-		float num2 = position.x;
+		float targetX = friendPos.x;
 		// Target z is 0.3..0.7 from the net in this player's half; a run over 5 moves it a further
 		// 1 from the net, toward the partner.
-		float num3 = MathU.randF(0.3f, 0.7f) * player.getWhichPartGround();
-		Vector3 vector = position - new Vector3(num2, 0f, num3);
-		float magnitude = vector.magnitude;
-		if (magnitude > 5f)
+		float targetZ = MathU.randF(0.3f, 0.7f) * player.getWhichPartGround();
+		float partnerRunDis = (friendPos - new Vector3(targetX, 0f, targetZ)).magnitude;
+		if (partnerRunDis > 5f)
 		{
-			num3 += player.getWhichPartGround();
-			Debug.Log("after setup, partner need run : " + magnitude + "  self:" + player.name);
+			targetZ += player.getWhichPartGround();
+			Debug.Log("after setup, partner need run : " + partnerRunDis + "  self:" + player.name);
 		}
-		if (magnitude > 3f)
+		if (partnerRunDis > 3f)
 		{
-			num += 2f;
+			height += 2f;
 		}
-		float magnitude2 = (position - position2).magnitude;
-		if (magnitude2 < 1.5 && num > 4f)
+		float partnerDis = (friendPos - selfPos).magnitude;
+		if (partnerDis < 1.5f && height > 4f)
 		{
-			num -= 1.4f;
+			height -= 1.4f;
 		}
-		result.x = num2 - position2.x;
-		result.z = num3 - position2.z;
 		e.setForPartner(true);
-		return VolleyBall.getFlyVel(num, result.x, result.z);
+		return VolleyBall.getFlyVel(height, targetX - selfPos.x, targetZ - selfPos.z);
 	}
 
 	/// <summary>
@@ -128,10 +119,10 @@ public class SetUpBall : AbstractClickBall, PlayerStates.CandidateClickState
 		teamPrepareDecision.atWhichRA = player.team.getRACount();
 		teamPrepareDecision.putterName = player.name;
 		teamPrepareDecision.stateWhenPut = PlayerStates.SetUpBall;
-		Vector3 vector = player.forCastBallPos(1.5f);
+		Vector3 ballPos = player.forCastBallPos(1.5f);
 		// Whoever the forecast ball falls beside decides left and right: a positive x puts the
 		// partner on the left.
-		if (vector.x > 0f)
+		if (ballPos.x > 0f)
 		{
 			teamPrepareDecision.leftPlayerName = friendPlayer.name;
 			teamPrepareDecision.rightPlayerName = player.name;
@@ -153,12 +144,12 @@ public class SetUpBall : AbstractClickBall, PlayerStates.CandidateClickState
 		Player player = base.getPlayer();
 		if (player.team.getClickCount() == 1)
 		{
-			float num = 0f;
-			Vector3 clickPos = this.forCastBallPos(out num);
+			float ballTime;
+			Vector3 clickPos = this.forCastBallPos(out ballTime);
 			Quaternion personRotationAtClick = this.getPersonRotationAtClick(clickPos);
 			Vector3 standPosition = base.getStandPosition(clickPos, personRotationAtClick, this.setUpData.clickPos);
-			float num2 = this.maxTimeOfRunRotate(standPosition, personRotationAtClick);
-			if (num > num2 + this.getAniPreTime())
+			float runRotateTime = this.maxTimeOfRunRotate(standPosition, personRotationAtClick);
+			if (ballTime > runRotateTime + this.getAniPreTime())
 			{
 				return 100;
 			}
