@@ -556,7 +556,7 @@ public class AbstractClickBall:PlayerState
 			Match.MatchState matchState = getPlayer().getMatch().getMatchState();
 			// Once the rally is no longer playing, any follow-up state is replaced with idle
 			// breathing.
-			if(matchState != Match.MatchState.playing && waitEndGoto != PlayerStates.IdleBreathInt)
+			if(matchState != Match.MatchState.IsPlaying && waitEndGoto != PlayerStates.IdleBreathInt)
 			{
 				Debug.Log("match is over,  but wait end does not go to idle." + PlayerStates.getStateStr(waitEndGoto) );
 				waitEndGoto = PlayerStates.IdleBreathInt;

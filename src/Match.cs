@@ -11,9 +11,7 @@ public class Match : MonoBehaviour {
 
 	public enum MatchState {
 		PreMatch,
-		PLAYING,
-		IsPlaying = PLAYING,
-		playing = PLAYING,
+		IsPlaying,
 		MatchIsOver
 	}
 
@@ -115,7 +113,7 @@ public class Match : MonoBehaviour {
 			lastClickTeam = click.clicker.team;
 			if (click.clickType == PlayerClickBall.SERVE) {
 				lastServeTeam = lastClickTeam;
-				matchState = MatchState.PLAYING;
+				matchState = MatchState.IsPlaying;
 			}
 			redTeam.clickBallEventAdded(click);
 			blueTeam.clickBallEventAdded(click);
@@ -124,7 +122,7 @@ public class Match : MonoBehaviour {
 		if (preHandler != null) {
 			preHandler(e);
 		}
-		if (e is BallHitBarrier && matchState == MatchState.PLAYING) {
+		if (e is BallHitBarrier && matchState == MatchState.IsPlaying) {
 			matchState = MatchState.PreMatch;
 			redTeam.roundEnd();
 			blueTeam.roundEnd();

@@ -125,7 +125,7 @@ public class PlayerStates : StateManager
 	public void preMatchHandleEvent(MatchEvent e)
 	{
 		Match.MatchState matchState = this.getPlayer().getMatch().getMatchState();
-		if (matchState != Match.MatchState.PLAYING)
+		if (matchState != Match.MatchState.IsPlaying)
 		{
 			return;
 		}

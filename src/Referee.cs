@@ -59,7 +59,7 @@ public class Referee : MatchBehavior {
         // check state 
         Match match = getMatch();
         // not playing
-        if (match.getMatchState() != Match.MatchState.PLAYING) {
+        if (match.getMatchState() != Match.MatchState.IsPlaying) {
             return;
         }
         // get team
@@ -149,7 +149,7 @@ public class Referee : MatchBehavior {
 
     public void playerHoming(Player player) {
         Match.MatchState state = match.getMatchState();
-        if (state == Match.MatchState.PLAYING) {
+        if (state == Match.MatchState.IsPlaying) {
             Debug.LogError("invalid state : is playing  in Referee.playerHoming(Player)");
             return;
         }
@@ -260,7 +260,7 @@ public class Referee : MatchBehavior {
 
     private void Update() {
         Match match = getMatch();
-        if (match.getMatchState() == Match.MatchState.PLAYING) {
+        if (match.getMatchState() == Match.MatchState.IsPlaying) {
             VolleyBall volleyBall = match.volleyBall;
             float z = volleyBall.transform.position.z;
             if (z < 2 && z > -2) {

@@ -8,7 +8,7 @@ public class InterfaceTests
 	{
 		Play.startLessonsDone(5);
 		Match match = Play.match();
-		Assert.True(Play.play(match, () => match.getMatchState() == Match.MatchState.PLAYING));
+		Assert.True(Play.play(match, () => match.getMatchState() == Match.MatchState.IsPlaying));
 		Program.wait(0.2f);
 		return match;
 	}
@@ -24,7 +24,7 @@ public class InterfaceTests
 		Assert.True(Play.until(() => hint.gameObject.activeSelf && hint.slider.value >= 0.45f));
 		Program.swipe(0, -200);
 		Assert.False(hint.gameObject.activeSelf);
-		Assert.True(Play.until(() => match.getMatchState() == Match.MatchState.PLAYING));
+		Assert.True(Play.until(() => match.getMatchState() == Match.MatchState.IsPlaying));
 		Assert.Equal(2, match.redTeam.player2.getOperateLevel());
 	}
 
@@ -83,7 +83,7 @@ public class InterfaceTests
 		Program.wait(0.2f);
 		Assert.NotEqual(paused, ball.position);
 		Assert.True(pauseCollider.enabled);
-		Assert.Equal(Match.MatchState.PLAYING, match.getMatchState());
+		Assert.Equal(Match.MatchState.IsPlaying, match.getMatchState());
 	}
 
 	[Fact]

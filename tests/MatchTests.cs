@@ -10,7 +10,7 @@ public class MatchTests
 		Play.startLessonsDone(1);
 		Match match = Play.match();
 		Play.serve(match);
-		Assert.True(Play.until(() => match.getMatchState() == Match.MatchState.PLAYING));
+		Assert.True(Play.until(() => match.getMatchState() == Match.MatchState.IsPlaying));
 		Assert.True(Play.until(() => match.redTeam.getScore() + match.blueTeam.getScore() == 1));
 		Team scorer = match.redTeam.getScore() == 1 ? match.redTeam : match.blueTeam;
 		UILabel scoreLabel = (scorer == match.redTeam ? match.stage.gameUI.redScore : match.stage.gameUI.blueScore).label;
@@ -39,7 +39,7 @@ public class MatchTests
 		match.addMatchEvent(hit);
 		Engine.Step(Program.FRAME);
 
-		Assert.Equal(new[] { "PlayerClickBall PLAYING 1 red", "BallHitBarrier PLAYING 1 red" }, seen);
+		Assert.Equal(new[] { "PlayerClickBall IsPlaying 1 red", "BallHitBarrier IsPlaying 1 red" }, seen);
 		Assert.Equal(Match.MatchState.PreMatch, match.getMatchState());
 		Assert.Equal(1, match.redTeam.getScore());
 		Assert.Same(click, Pools.obtain(typeof(PlayerClickBall)));

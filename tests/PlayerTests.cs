@@ -48,7 +48,7 @@ public class PlayerTests
 		Assert.True(serve.velocity.z < 0);
 		Match match = Play.match();
 		Assert.True(Play.until(() => match.volleyBall.transform.position.z < -1));
-		Assert.Equal(Match.MatchState.PLAYING, match.getMatchState());
+		Assert.Equal(Match.MatchState.IsPlaying, match.getMatchState());
 	}
 
 	[Fact]
@@ -67,7 +67,7 @@ public class PlayerTests
 		Assert.True(Play.play(match, () => (red = System.Array.Find(new[] { match.redTeam.player1, match.redTeam.player2 },
 			p => p.getPlayerState() == PlayerStates.RecevieBall)) != null, 300));
 		red.getFriendPlayer().setPlayerRole(Player.PlayerRole.MainPlayer);
-		Assert.True(Play.play(match, () => match.getMatchState() != Match.MatchState.PLAYING));
+		Assert.True(Play.play(match, () => match.getMatchState() != Match.MatchState.IsPlaying));
 		Assert.Contains(contacts, c => c.type == PlayerClickBall.RECEIVE && c.clicker == red && c.forPartner);
 	}
 
@@ -136,7 +136,7 @@ public class PlayerTests
 		// The red set is played with a swipe on its drag hint; the spike that follows gets none.
 		Assert.True(Play.play(match, () => contacts.Exists(c => c.type == PlayerClickBall.SETUP && c.clicker.isRedTeam()), 300));
 		contacts.Clear();
-		Assert.True(Play.until(() => match.getMatchState() != Match.MatchState.PLAYING));
+		Assert.True(Play.until(() => match.getMatchState() != Match.MatchState.IsPlaying));
 		Assert.DoesNotContain(contacts, c => c.clicker.isRedTeam());
 	}
 
