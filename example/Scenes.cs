@@ -96,7 +96,7 @@ public static class Scenes
 		GameObject ball = make("VolleyBall", null);
 		match.volleyBall = ball.AddComponent<VolleyBall>();
 		ball.AddComponent<Rigidbody>();
-		ball.AddComponent<SphereCollider>().radius = VolleyBall.BALL_RADIS;
+		ball.AddComponent<SphereCollider>().radius = VolleyBall.BALL_RADIUS;
 		ball.AddComponent<TrailRenderer>();
 		make("model", ball).AddComponent<MeshRenderer>();
 		match.volleyBall.shadow = make("Shadow", null);

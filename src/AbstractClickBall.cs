@@ -4,7 +4,7 @@ public class AbstractClickBall:PlayerState
 {
 	public static readonly bool AUTOPLAY = false;
 	// Below this angle in degrees a player turns at once instead of turning while running.
-	public static readonly float IGNORE_ROTATE_THREAD = 10f;
+	public static readonly float IGNORE_ROTATE_THRESHOLD = 10f;
 
 	public AbstractClickBall(PlayerStates m) : base(m)
 	{

@@ -26,7 +26,7 @@ public class BlockBall : AbstractClickBall
     private static BlockData femaleData;
     protected BlockData blockData;
     bool blockBallChecked; //一次Block尝试只能对比判断一次
-    protected readonly float frontThreadHold = 10.0f;
+    protected readonly float frontThreshold = 10.0f;
     private float jumpTimeStamp = float.MaxValue;
 
     public BlockBall(PlayerStates m)
@@ -212,11 +212,11 @@ public class BlockBall : AbstractClickBall
         float clickPosZHere = personPos.z - part * blockData.clickPos.z;
         // Half a frame of ball travel is added so a ball that would cross the hand plane partway
         // through this frame still counts as arrived.
-        float detlaZ = Time.deltaTime / 2 * v.rigidbody.velocity.z;
+        float deltaZ = Time.deltaTime / 2 * v.rigidbody.velocity.z;
 
         if (part > 0)
         {
-            if (ballPos.z + detlaZ > clickPosZHere)
+            if (ballPos.z + deltaZ > clickPosZHere)
             {
                 blockBallChecked = true;
             }
@@ -231,7 +231,7 @@ public class BlockBall : AbstractClickBall
         }
         else
         {
-            if (ballPos.z + detlaZ < clickPosZHere)
+            if (ballPos.z + deltaZ < clickPosZHere)
             {
                 blockBallChecked = true;
             }
@@ -265,9 +265,9 @@ public class BlockBall : AbstractClickBall
             Quaternion f = p.getTeamFaceTo();
             float delta = Quaternion.Angle(r, f);
             // Blocking is only rolled for when the body faces the team direction to within
-            // frontThreadHold degrees and the ball is inside the block area; otherwise
+            // frontThreshold degrees and the ball is inside the block area; otherwise
             // randomBlockBall stays false.
-            if (delta < frontThreadHold && inOrder)
+            if (delta < frontThreshold && inOrder)
             {
                 Player m = p.getFriendPlayer();
                 float toolPro = getBlockPro();
@@ -281,7 +281,7 @@ public class BlockBall : AbstractClickBall
                     // value, so both branches roll the same odds.
                     float angleOfVelocity = Mathf.Atan2(-recordVelocity.z, -recordVelocity.x) * Mathf.Rad2Deg - 90;
 
-                    if (Mathf.Abs(angleOfVelocity) < frontThreadHold)
+                    if (Mathf.Abs(angleOfVelocity) < frontThreshold)
                     {
                         randomBlockBall = MathU.randProbability(frontPro);
                     }
@@ -427,7 +427,7 @@ public class BlockBall : AbstractClickBall
                 dest.z = m.transform.position.z;
 
 
-                float runSppedOfMine = m.getRawRunSpeed();
+                float runSpeedOfMine = m.getRawRunSpeed();
                 float rotateSpeedOfMine = m.getRawRotateSpeed();
                 float dis = (dest - m.transform.position).magnitude;
                 float runTime = dis / getMoveSpeed();
@@ -438,7 +438,7 @@ public class BlockBall : AbstractClickBall
                 // short dashes look smooth.
                 if (runTime < 0.4f)
                 {
-                    runSppedOfMine = dis / 0.4f / getMoveBoost();
+                    runSpeedOfMine = dis / 0.4f / getMoveBoost();
                     runTime = 0.4f;
                 }
 
@@ -446,7 +446,7 @@ public class BlockBall : AbstractClickBall
                 // jump are taken out, and never later than 0.1 s; for example t=2, runTime=0.5
                 // gives a slack of 0.6 and a delay between 0.12 and 0.48.
                 float maxTime = Mathf.Max(0.1f, (t - runTime - acceptAniTime ) * MathU.randF(0.2f, 0.8f));
-                runTo(m, runSppedOfMine, rotateSpeedOfMine, dest, m.getTeamFaceTo(), null, true, null, maxTime);
+                runTo(m, runSpeedOfMine, rotateSpeedOfMine, dest, m.getTeamFaceTo(), null, true, null, maxTime);
                 return;
             }
 

@@ -90,7 +90,7 @@ public class DigBall : AbstractClickBall, PlayerStates.CandidateClickState
         Quaternion curAngle = p.transform.rotation;
         Quaternion destAngle = getPersonRotationAtClick(forCastBallPos);
         float cDis = Quaternion.Angle(curAngle, destAngle);
-        if (Mathf.Abs(cDis) < AbstractClickBall.IGNORE_ROTATE_THREAD)
+        if (Mathf.Abs(cDis) < AbstractClickBall.IGNORE_ROTATE_THRESHOLD)
         {
             p.transform.rotation = destAngle;
             cDis = 0;
@@ -411,7 +411,7 @@ public class DigBall : AbstractClickBall, PlayerStates.CandidateClickState
         Vector3 pos = getStandPosition(ballPos, r, digBallData.clickPos);
         Quaternion curRotate = p.transform.rotation;
         float cDis = Quaternion.Angle(r, curRotate);
-        if (Mathf.Abs(cDis) < AbstractClickBall.IGNORE_ROTATE_THREAD)
+        if (Mathf.Abs(cDis) < AbstractClickBall.IGNORE_ROTATE_THRESHOLD)
         {
             r = curRotate;
         }

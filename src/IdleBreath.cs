@@ -196,7 +196,7 @@ public class IdleBreath : PlayerState
 		
 		if( isFriendHit && isContactTime && !isBallHit)
 		{
-			playerStateM.switchState(PlayerStates.RecevieBall);
+			playerStateM.switchState(PlayerStates.ReceiveBall);
 		}
 	}
 	protected override void assistPlayerPreHandleEvent(MatchEvent e)

@@ -57,7 +57,7 @@ public class Match : MonoBehaviour {
 		runDelayTasks(realTimeTasks, Time.realtimeSinceStartup);
 	}
 
-	public static Stage getCurretnStage() {
+	public static Stage getCurrentStage() {
 		return current.stage;
 	}
 

@@ -287,17 +287,17 @@ public abstract class PlayerState : UpdatableState
 		float actualRotSpeed = rawRotateSpeed* getRotateBoost();
 		
 		float disForRun = (dest - player.transform.position).magnitude;
-		float runDurtationTime = disForRun / actualRunSpeed;
+		float runDurationTime = disForRun / actualRunSpeed;
 		
 		// Under 0.2 s is only logged; the run still goes ahead.
-		if(runDurtationTime < 0.2f && !MathU.fEqual(runDurtationTime, 0))
+		if(runDurationTime < 0.2f && !MathU.fEqual(runDurationTime, 0))
 		{
 			Debug.Log("run time too short!!!! speedBeforeFixed:" + runSpeedRaw +
 			          " rawRunSpeed:" + rawRunSpeed +
 			          " fixHappened:" + fixHappened +
 			          " dis:" + disForRun +
 			          " actualRunSpeed:" + actualRunSpeed +
-			          " runDuration: " + runDurtationTime +
+			          " runDuration: " + runDurationTime +
 			          " Time.time:" + Time.time +
 			          " frameCount:" + Time.frameCount +
 			          " name: " + player.name +

@@ -17,7 +17,7 @@ public class PlayerStates : StateManager
 
 	public static readonly int WaitReturn = 3;
 
-	public static readonly int RecevieBall = 4;
+	public static readonly int ReceiveBall = 4;
 
 	public static readonly int SpikeBall = 5;
 
@@ -59,7 +59,7 @@ public class PlayerStates : StateManager
 			"TeamPrepare",
 			"ServeBall",
 			"WaitReturn",
-			"RecevieBall",
+			"ReceiveBall",
 			"SpikeBall",
 			"DigBall",
 			"WaitPassBall",
@@ -151,10 +151,10 @@ public class PlayerStates : StateManager
 		int[] candidateStateIndexes = new int[]
 		{
 			PlayerStates.SpikeBall,
-			PlayerStates.RecevieBall,
+			PlayerStates.ReceiveBall,
 			PlayerStates.DigBall
 		};
-		return this.getNextClickState(candidateStateIndexes, PlayerStates.RecevieBall);
+		return this.getNextClickState(candidateStateIndexes, PlayerStates.ReceiveBall);
 	}
 
 	/// <summary>

@@ -11,7 +11,7 @@ public class PositionTracker : MonoBehaviour {
 	public void logPosition() {
 		Vector3 pos = getWorldPos();
 		// Offset by the ball radius to match the held position in VolleyBall.riseByHand.
-		pos.y += VolleyBall.BALL_RADIS;
+		pos.y += VolleyBall.BALL_RADIUS;
 		Debug.Log ("log " +  name + " finger position. " + pos);
 	}
 }

@@ -18,7 +18,7 @@ public class QuitButton : MonoBehaviour {
 				QuitCallBack();
 			});
 		//游戏本身引用
-		Match.getCurretnStage().unPauseGame();
+		Match.getCurrentStage().unPauseGame();
 		Platform.HideFeatureView();
 		
 		if(Audio.instance)

@@ -8,14 +8,14 @@ using System.Collections;
 /// </summary>
 public class Team : MatchBehavior {
 	
-	public static readonly Quaternion negtiveFaceTo = Quaternion.Euler(0 , 0 , 0);
+	public static readonly Quaternion negativeFaceTo = Quaternion.Euler(0 , 0 , 0);
 	public static readonly Quaternion positiveFaceTo = Quaternion.Euler(0 , 180 , 0);
 
 	public static Quaternion getFaceTo(int whichPart){
 		if(whichPart > 0){
 			return positiveFaceTo;
 		}
-		return negtiveFaceTo;
+		return negativeFaceTo;
 	}
 
 	private int score;

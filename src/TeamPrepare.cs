@@ -212,7 +212,7 @@ public class TeamPrepare : PlayerState
 
 					if (role == Player.PlayerRole.MainPlayer)
 					{
-						playerStateM.switchState (PlayerStates.RecevieBall);//状态转向接球
+						playerStateM.switchState (PlayerStates.ReceiveBall);//状态转向接球
 					}
 
 					if (role == Player.PlayerRole.AssistPlayer)

@@ -10,7 +10,7 @@ public class VolleyBall : MatchBehavior {
     public GameObject shadow;
     private float desireTrailTime;
     private float trailTimeSpeed;
-    public static readonly float BALL_RADIS = 0.105f;
+    public static readonly float BALL_RADIUS = 0.105f;
     private int lastClickType;
 
 	protected void setDesireAndSpeed(float desireTime, float trailSpeed){
@@ -23,7 +23,7 @@ public class VolleyBall : MatchBehavior {
 	/// the target, it snaps to it. For example, time 0.4, target 0, speed 4 and dt 0.2 gives -0.4,
 	/// which snaps to 0.
 	/// </summary>
-	public void updateTraiTime(float deltaTime){
+	public void updateTrailTime(float deltaTime){
 		if (trailRender == null) {
 			return ;
 		}
@@ -52,7 +52,7 @@ public class VolleyBall : MatchBehavior {
     private void Start()
     {
         // The trail is only fetched and enabled on phones above level 0. Below that trailRender
-        // stays null and updateTraiTime does nothing.
+        // stays null and updateTrailTime does nothing.
         if (GlobalDefine.PhoneLevel > 0)
         {
             trailRender = GetComponent<TrailRenderer>();
@@ -94,7 +94,7 @@ public class VolleyBall : MatchBehavior {
 
     private void Update()
     {
-		updateTraiTime(Time.deltaTime);
+		updateTrailTime(Time.deltaTime);
 		
 		Match match = getMatch();
 		bool isPlay = match.getMatchState() == Match.MatchState.IsPlaying;
@@ -179,7 +179,7 @@ public class VolleyBall : MatchBehavior {
 
         // The ball is lifted by one radius so it rests on top of the hand point instead of its
         // centre sitting in it.
-        Vector3 pos = handTracker.getWorldPos() + new Vector3(0, BALL_RADIS, 0);
+        Vector3 pos = handTracker.getWorldPos() + new Vector3(0, BALL_RADIUS, 0);
 		
 		transform.position = pos;
 		rigidbody.velocity = new Vector3(0, 0, 0);

@@ -142,7 +142,7 @@ public class WaitBallReturn : PlayerState
 					}
 
 
-						int transState=getPlayerStates().getNextClickState(new int[]{PlayerStates.SpikeBall,PlayerStates.RecevieBall,PlayerStates.DigBall},PlayerStates.RecevieBall);
+						int transState=getPlayerStates().getNextClickState(new int[]{PlayerStates.SpikeBall,PlayerStates.ReceiveBall,PlayerStates.DigBall},PlayerStates.ReceiveBall);
 						playerStateM.switchState(transState);
 				}
 			}

@@ -81,7 +81,7 @@ public class WaitOperation : PlayerState {
 		// running into place.
 		if(deadLine > 0 && Time.time >= deadLine && isStateEntered()){
 			// timeout! play receive ball!!
-			getPlayerStates().switchState(PlayerStates.RecevieBall);
+			getPlayerStates().switchState(PlayerStates.ReceiveBall);
 		}		
 	}
 
@@ -123,7 +123,7 @@ public class WaitOperation : PlayerState {
 				// 判断用户的触摸方向 , 触发相应的事件
 				Vector2 drag = log.draggingPoint - log.dragStartPoint;
 				if(drag.y < 0){
-					getPlayerStates().switchState(PlayerStates.RecevieBall);
+					getPlayerStates().switchState(PlayerStates.ReceiveBall);
 				}else{
 					getPlayerStates().switchState(PlayerStates.SpikeBall);
 				}

@@ -65,7 +65,7 @@ public class PlayerTests
 		List<Contact> contacts = recordContacts(match);
 		Player red = null;
 		Assert.True(Play.play(match, () => (red = System.Array.Find(new[] { match.redTeam.player1, match.redTeam.player2 },
-			p => p.getPlayerState() == PlayerStates.RecevieBall)) != null, 300));
+			p => p.getPlayerState() == PlayerStates.ReceiveBall)) != null, 300));
 		red.getFriendPlayer().setPlayerRole(Player.PlayerRole.MainPlayer);
 		Assert.True(Play.play(match, () => match.getMatchState() != Match.MatchState.IsPlaying));
 		Assert.Contains(contacts, c => c.type == PlayerClickBall.RECEIVE && c.clicker == red && c.forPartner);
@@ -120,7 +120,7 @@ public class PlayerTests
 		{
 			foreach (Player red in new[] { match.redTeam.player1, match.redTeam.player2 })
 			{
-				Assert.NotEqual(PlayerStates.RecevieBall, red.getPlayerState());
+				Assert.NotEqual(PlayerStates.ReceiveBall, red.getPlayerState());
 				Assert.True(red.transform.position.z > 0);
 			}
 			return spikeBegun;
@@ -177,7 +177,7 @@ public class PlayerTests
 		Engine.Step(Program.FRAME);
 		Player main = match.blueTeam.getPlayer(Player.PlayerRole.MainPlayer);
 		Player assist = match.blueTeam.getPlayer(Player.PlayerRole.AssistPlayer);
-		Assert.Equal(PlayerStates.RecevieBall, main.getPlayerState());
+		Assert.Equal(PlayerStates.ReceiveBall, main.getPlayerState());
 		Assert.Equal(PlayerStates.AssistReceiveBall, assist.getPlayerState());
 		Assert.True((contacts[0].landing - main.transform.position).magnitude <= (contacts[0].landing - assist.transform.position).magnitude + 0.5f);
 		Assert.Equal(PlayerStates.BlockBall, match.redTeam.player1.getPlayerState());

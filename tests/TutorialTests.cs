@@ -37,7 +37,7 @@ public class TutorialTests
 		GameObject tip = match.stage.gameUI.tipToChoose.defenceShow;
 		Assert.True(Play.play(match, () => tip.activeSelf));
 		Assert.Equal(0, Time.timeScale);
-		Assert.Equal(PlayerStates.RecevieBall, match.redTeam.getPlayer(Player.PlayerRole.MainPlayer).getPlayerState());
+		Assert.Equal(PlayerStates.ReceiveBall, match.redTeam.getPlayer(Player.PlayerRole.MainPlayer).getPlayerState());
 		Program.swipe(0, -200);
 		Assert.Equal(0, Time.timeScale);
 		Program.wait(2);
