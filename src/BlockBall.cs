@@ -78,11 +78,11 @@ public class BlockBall : AbstractClickBall
         int part = m.getWhichPartGround();
         if (part > 0)
         {
-            return Quaternion.Euler(0, 180, 0);
+            return Team.positiveFaceTo;
         }
         else
         {
-            return Quaternion.Euler(0, 0, 0);
+            return Team.negativeFaceTo;
         }
     }
 

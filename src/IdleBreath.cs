@@ -19,9 +19,9 @@ public class IdleBreath : PlayerState
 		int partGnd = player.getWhichPartGround();
 		bool isLeft = player.gameObject.name.EndsWith("1");
 		
-		// While getTeachState(0) is 0 the spots are fixed, so every rally starts from the same
+		// Until lesson 0 is done the spots are fixed, so every rally starts from the same
 		// place.
-		if (PlayingData.getTeachState(0) == 0)
+		if (PlayingData.getTeachState(0) == PlayingData.TEACH_STATE_NONE)
 		{
 			if(partGnd > 0)
 			{

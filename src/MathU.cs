@@ -86,7 +86,7 @@ public class MathU {
 	/// <param name="v">V.</param>
 	public static float angle(Vector2 v) {
         // Degrees in (-180, 180], measured from +x.
-        return Mathf.Atan2(v.y, v.x) * 57.29578f;
+        return Mathf.Atan2(v.y, v.x) * Mathf.Rad2Deg;
 	}
 
 	/// <summary>

@@ -68,7 +68,7 @@ public class ReceiveBall : AbstractClickBall, PlayerStates.CandidateClickState
 	{
 		// Reset on each attempt so a failure roll from an earlier touch does not carry over.
 		this.propertyVSFailed = false;
-		if (base.getPlayer().isControlledRole() && base.isAutoSetDragHint() && PlayingData.getTeachState(3) == 0)
+		if (base.getPlayer().isControlledRole() && base.isAutoSetDragHint() && PlayingData.getTeachState(3) == PlayingData.TEACH_STATE_NONE)
 		{
 			base.getPlayer().team.getMatch().stage.gameUI.tipToChoose.show(3);
 		}
@@ -85,10 +85,10 @@ public class ReceiveBall : AbstractClickBall, PlayerStates.CandidateClickState
 		if (userOp != null)
 		{
 			this.propertyVSFailed = false;
-			if (PlayingData.getTeachState(3) == 0)
+			if (PlayingData.getTeachState(3) == PlayingData.TEACH_STATE_NONE)
 			{
 				PlayingData.saveTeachState(3);
-				PlayingData.saveTeachState(1);
+				PlayingData.saveTeachState(PlayingData.CHOOSE_HINT);
 			}
 		}
 		else
@@ -166,7 +166,7 @@ public class ReceiveBall : AbstractClickBall, PlayerStates.CandidateClickState
 			deltaZ += Mathf.Sign(deltaZ) * MathU.randF(0.7f, 1f);
 			// In the first tutorial level before tip 2 is done, the flight uses 2 instead of 0 as
 			// the third argument.
-			if (PlayingData.getTeachState(2) == 0 && PlayingData.levelNumber == 0)
+			if (PlayingData.getTeachState(2) == PlayingData.TEACH_STATE_NONE && PlayingData.levelNumber == 0)
 			{
 				result = VolleyBall.getFlyVelOverNet(ballZ, 3f, 2f, deltaZ);
 			}
@@ -234,7 +234,7 @@ public class ReceiveBall : AbstractClickBall, PlayerStates.CandidateClickState
 		int clickCount = team.getClickCount();
 		if (!player.isRedTeam())
 		{
-			if (PlayingData.getTeachState(2) == 0 && PlayingData.levelNumber == 0)
+			if (PlayingData.getTeachState(2) == PlayingData.TEACH_STATE_NONE && PlayingData.levelNumber == 0)
 			{
 				return false;
 			}
@@ -267,12 +267,12 @@ public class ReceiveBall : AbstractClickBall, PlayerStates.CandidateClickState
 		float runRotateTime = this.maxTimeOfRunRotate(standPosition, personRotationAtClick);
 		if (!base.getPlayer().isControlledRole())
 		{
-			if (PlayingData.getTeachState(2) == 0 && PlayingData.levelNumber == 0)
+			if (PlayingData.getTeachState(2) == PlayingData.TEACH_STATE_NONE && PlayingData.levelNumber == 0)
 			{
 				Debug.LogError("wocao");
 				return 100;
 			}
-			if (PlayingData.getTeachState(2) == 1 && PlayingData.levelNumber == 0)
+			if (PlayingData.getTeachState(2) == PlayingData.TEACH_STATE_WAITING && PlayingData.levelNumber == 0)
 			{
 				Debug.LogError("jiebudao");
 				return 0;

@@ -193,7 +193,7 @@ public class ServeBall : AbstractClickBall
 		Vector3 freeBallVel = this.getFreeBallVel();
 		Match match = base.getPlayer().getMatch();
 		match.volleyBall.freeByHand(freeBallVel);
-		if (PlayingData.getTeachState(0) == 0)
+		if (PlayingData.getTeachState(0) == PlayingData.TEACH_STATE_NONE)
 		{
 			match.stage.gameUI.tipToServe.showIfNeed();
 		}
@@ -260,7 +260,7 @@ public class ServeBall : AbstractClickBall
 			Vector3 flyVel = VolleyBall.getFlyVel(height, disX, disZ);
 			// The first tutorial serve aims straight at the blue team's player1 and ignores the
 			// drag direction.
-			if (PlayingData.getTeachState(0) == 0)
+			if (PlayingData.getTeachState(0) == PlayingData.TEACH_STATE_NONE)
 			{
 				PlayingData.saveTeachState(0);
 				disX = base.getPlayer().getMatch().blueTeam.player1.transform.position.x - player.transform.position.x;

@@ -183,9 +183,9 @@ public class SpikeBall : AbstractClickBall,PlayerStates.CandidateClickState
 
 
 
-			// The x aim is applied only once teach state 2 equals 1; before that the spike goes
+			// The x aim is applied only once lesson 2 is done; before that the spike goes
 			// straight down the court.
-			if (PlayingData.getTeachState (2) == 1) {
+			if (PlayingData.getTeachState (2) == PlayingData.TEACH_STATE_WAITING) {
 				spikeBallVel.x = (x1 - clickPos.x) / time;
 			}
 
@@ -251,7 +251,7 @@ public class SpikeBall : AbstractClickBall,PlayerStates.CandidateClickState
 			if (isAutoSetDragHint ())
 			{
 
-			 if (PlayingData.getTeachState (2) == 0) {
+			 if (PlayingData.getTeachState (2) == PlayingData.TEACH_STATE_NONE) {
 				getPlayer ().team.getMatch ().stage.gameUI.tipToChoose.show (2);
 			}
 
@@ -300,7 +300,7 @@ public class SpikeBall : AbstractClickBall,PlayerStates.CandidateClickState
 
 			// First spike in teaching: the stored state is saved so it happens once, and the drag
 			// is taken as straight up at full effect.
-			if (PlayingData.getTeachState (2) == 0) {
+			if (PlayingData.getTeachState (2) == PlayingData.TEACH_STATE_NONE) {
 				PlayingData.saveTeachState (2);
 
 				// An upward drag gives a soft lob at speed 5 instead of a spike.

@@ -9,7 +9,7 @@ public class TipToServe : MonoBehaviour {
 	public GameObject tip;
 
 	public void showIfNeed() {
-		if (PlayingData.getTeachState(0) != 0) {
+		if (PlayingData.getTeachState(0) != PlayingData.TEACH_STATE_NONE) {
 			return;
 		}
 		tip.SetActiveRecursively(true);
