@@ -462,7 +462,6 @@ public class AbstractClickBall:PlayerState
 
 	protected void setCheckTimeOutGoto(int checkTimeOutGoto)
 	{
-		Player p = getPlayer();
 		this.checkTimeOutGoto = checkTimeOutGoto;
 	}
 	

@@ -76,7 +76,7 @@ public class ActionHolder {
         //if pooled obj auto recycle
         if (typeof(Pools.Poolable).IsInstanceOfType(action))
         {
-            Pools.recycle(action as Pools.Poolable);
+            Pools.recycle(action);
         }
     }
 

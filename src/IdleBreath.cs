@@ -181,8 +181,6 @@ public class IdleBreath : PlayerState
 				}
 			}
 		}
-		
-		Player me = getPlayer();
 	}
 	
 	protected override void mainPlayerPreHandleEvent(MatchEvent e)

@@ -17,7 +17,7 @@ public class PerformanceTest {
 		// DateTime.Now has coarse resolution, so only large differences are meaningful.
 		DateTime start= DateTime.Now;
 		for (long i = 0; i < 10000000; i++) {
-			float value = (float) i;
+			float value = i;
 			//the method called there.
 			fun(value);
 		}

@@ -70,7 +70,7 @@ public class RotateTo
 			Transform trans = rotatePlayer.transform;
 			// The Slerp factor grows by rotateSpeed/180 each second, so the time is the same
 			// whatever the angle: e.g. at 360 it reaches 1 after 0.5 s.
-			float slerpSpeed = (float)(rotateSpeed / 180);
+			float slerpSpeed = rotateSpeed / 180;
 			trans.rotation = Quaternion.Slerp (fromRotation, toRotation, runtime * slerpSpeed);
 			
 			float dot = Quaternion.Dot (trans.rotation, toRotation);

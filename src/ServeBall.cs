@@ -240,9 +240,9 @@ public class ServeBall : AbstractClickBall
 	{
 		base.checkClickEnd(e, userOp);
 		Player player = base.getPlayer();
-		float height = 0f;
+		float height;
 		float disX = 0f;
-		float disZ = 0f;
+		float disZ;
 		if (player.getGender() == Player.MALE)
 		{
 			height = 1.2f + MathU.randF(-0.1f, 0.1f);
