@@ -7,16 +7,16 @@ using System.Collections.Generic;
 public class DragDetector : MonoBehaviour {
 	//引用
 	public Stage stage; 
-	UIEventListener l;
+	UIEventListener listener;
 	BoxCollider boxCollider;
 
 	//方法初始化
 	void Start () {
 		//它引用的对象之间，有联系
-		l = UIEventListener.Get(gameObject);
+		listener = UIEventListener.Get(gameObject);
 		// The press handler must be attached before any drag can be logged.
-		l.onPress += onPressed;
-		l.onDrag += onDrag;
+		listener.onPress += onPressed;
+		listener.onDrag += onDrag;
 		//游戏本身引用
 		dragLogs = new List<DragLog>();
 	}
@@ -32,17 +32,17 @@ public class DragDetector : MonoBehaviour {
 	{
 		// registe may be called before Start has run, so the listener is fetched here if it is
 		// missing.
-		if(l == null)
+		if(listener == null)
 		{
-			l = UIEventListener.Get(gameObject);
+			listener = UIEventListener.Get(gameObject);
 		}
 		if(pressDel != null)
 		{
-			l.onPress += pressDel;
+			listener.onPress += pressDel;
 		}
 		if(dragDel != null)
 		{
-			l.onDrag += dragDel;
+			listener.onDrag += dragDel;
 		}
 	}
 	
@@ -50,14 +50,14 @@ public class DragDetector : MonoBehaviour {
 	//反注册拖动输入事件
 	public void unRegiste( UIEventListener.BoolDelegate pressDel,UIEventListener.VectorDelegate dragDel  )
 	{
-		// This uses l without a null check, so it must only be called after Start or registe.
+		// This uses the listener without a null check, so it must only be called after Start or registe.
 		if(pressDel != null)
 		{
-			l.onPress -= pressDel;
+			listener.onPress -= pressDel;
 		}
 		if(dragDel != null)
 		{
-			l.onDrag -= dragDel;
+			listener.onDrag -= dragDel;
 		}
 	}
 	//*********************************************************

@@ -118,11 +118,11 @@ public class MathU {
 	/// <param name='angle'>
 	/// Angle.
 	/// </param>
-	public static Vector3 rotateARoundY(Vector3 v, float angle) {
+	public static Vector3 rotateAroundY(Vector3 v, float angle) {
 		Quaternion q = Quaternion.Euler(0.0f, angle, 0.0f);
-		Matrix4x4 action = new Matrix4x4();
-		action.SetTRS(Vector3.zero, q, Vector3.one);
-		return action.MultiplyVector(v);
+		Matrix4x4 mat = new Matrix4x4();
+		mat.SetTRS(Vector3.zero, q, Vector3.one);
+		return mat.MultiplyVector(v);
 	}
 
     /// <summary>

@@ -203,11 +203,11 @@ public class MoveTo
 		if(moveCallBack != null)
 		{
 			// Passes run time without the delay and the delay on its own.
-			float getDelayTime = Time.time - runTimeStamp;
+			float timeUsed = Time.time - runTimeStamp;
 			MoveCallBack checkObj = moveCallBack;
 			// Cleared before the call so a callback that starts a new move is not wiped out.
 			moveCallBack = null;
-			checkObj(dest, getDelayTime, runTimeStamp - startTimeStamp);
+			checkObj(dest, timeUsed, runTimeStamp - startTimeStamp);
 		}
 	}
 	

@@ -195,7 +195,7 @@ public class Referee : MatchBehavior {
     private bool gameIsOver(Match match) {
         int roundShouldReached = currentWinRound;
         // 新手引导
-        if (PlayingData.levelNumber == 0 && PlayingData.getFinishLevel() == 0) {
+        if (PlayingData.levelNumber == 0 && PlayingData.getFinishLevel() == PlayingData.FINISH_LEVEL_NONE) {
             roundShouldReached = 1;
         }
         else if (PlayingData.levelNumber > 24) {
@@ -209,7 +209,7 @@ public class Referee : MatchBehavior {
     private bool roundIsOver(Match match) {
         int score = currentWinScore;
         // 新手引导
-        if (PlayingData.levelNumber == 0 && PlayingData.getFinishLevel() == 0) {
+        if (PlayingData.levelNumber == 0 && PlayingData.getFinishLevel() == PlayingData.FINISH_LEVEL_NONE) {
             score = 3;
         }
         int blueScore = match.blueTeam.getScore();
