@@ -303,7 +303,7 @@ public class AbstractClickBall:PlayerState
 		float timeLeft = p.estimateTimeLeft(p.getMatch().volleyBall,clickRel.y);
 		// Uses a strict comparison, so a ball exactly on time still counts as catchable, which
 		// matches the inclusive test in waitChanceShouldEnd.
-		bool hav = timeLeft < this.prepareDuration;
+		bool chancePassed = timeLeft < this.prepareDuration;
 		
 		if(timeLeft < prepareDuration)
 		{
@@ -316,7 +316,7 @@ public class AbstractClickBall:PlayerState
 				Debug.Log ( p.name + " in state: " + this.GetType().Name + " no use time:" + noUseTime  );
 			}
 		}
-		return hav;
+		return chancePassed;
 	}
 	
 	bool isCheckClick = false;

@@ -68,8 +68,8 @@ public class WaitPassBall : PlayerState {
 			// Only a contact by the partner, not by this player or an opponent, moves this player
 			// to spike or receive.
 			if(clicker.team == self.team && clicker != self){
-				int nexState = getPlayerStates().getNextClickState(new int[]{PlayerStates.SpikeBall , PlayerStates.ReceiveBall} , PlayerStates.ReceiveBall);
-				getPlayerStates().switchState(nexState);
+				int nextState = getPlayerStates().getNextClickState(new int[]{PlayerStates.SpikeBall , PlayerStates.ReceiveBall} , PlayerStates.ReceiveBall);
+				getPlayerStates().switchState(nextState);
 			}
 		}
 	}
