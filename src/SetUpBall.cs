@@ -10,8 +10,8 @@ public class SetUpBall : AbstractClickBall, PlayerStates.CandidateClickState
 	private AbstractClickBall.ClickData setUpData;
 
 	/// <summary>
-	/// The two extra values 1 and 1.5 are passed to the base constructor; their meaning is defined
-	/// there.
+	/// The rotate boost 1 and the move boost 1.5: a setter turns as usual and runs half again as
+	/// fast.
 	/// </summary>
 	public SetUpBall(PlayerStates m) : base(m, 1f, 1.5f)
 	{
